@@ -19,4 +19,11 @@ namespace Mivolor.VMS
 	{
 		string Name { get; }
 	}
+
+	/// <summary>
+	/// An object with both an identifier and a name.
+	/// </summary>
+	public interface INamedObject : IObject, INamed
+	{
+	}
 }

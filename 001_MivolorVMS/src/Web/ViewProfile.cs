@@ -1,4 +1,4 @@
-namespace Mivolor.VMS.Web
+namespace Mivolor.VMS
 {
 	/// <summary>
 	/// Playback state of an archive view.
@@ -8,4 +8,15 @@ namespace Mivolor.VMS.Web
 	/// Direction of stepping through a sequence.
 	/// </summary>
 	public enum SequenceDirection { Forward, Backward };
+
+	public static class SequenceDirectionExtension
+	{
+		/// <summary>
+		/// The opposite direction.
+		/// </summary>
+		public static SequenceDirection Invert(this SequenceDirection direction)
+		{
+			return direction == SequenceDirection.Forward ? SequenceDirection.Backward : SequenceDirection.Forward;
+		}
+	}
 }
