@@ -56,8 +56,9 @@ namespace Mivolor.VMS.WebBase
         #region Public Methods
 
         /// <summary>
-        /// Runs one request through the hosted runtime and always disposes the listener response
-        /// when done.
+        /// Runs one request through the hosted runtime. The response ends when its output stream is
+        /// closed, by the runtime's final flush or the error page; closing it twice breaks the next
+        /// request on a kept-alive connection.
         /// </summary>
         public void Process(HttpListenerContext context, String absolutePath)
         {
@@ -80,7 +81,7 @@ namespace Mivolor.VMS.WebBase
             var query = context.Request.Url.Query.Replace("?", "");
             var retry = true;
 
-            using (var response = context.Response)
+            var response = context.Response;
             {
                 // At most two attempts: the first unload recreates the host and retries once; a
                 // second unload is rethrown.
@@ -420,6 +421,12 @@ namespace Mivolor.VMS.WebBase
         public void AddResponseHeader(String key, String value)
         {
             CheckDisposed();
+            // The listener frames the body itself: a length it is told replaces chunked encoding.
+            if (String.Equals(key, "Content-Length", StringComparison.OrdinalIgnoreCase))
+            {
+                _context.Response.ContentLength64 = Int64.Parse(value);
+                return;
+            }
             _context.Response.Headers.Add(key, value);
         }
 
@@ -479,7 +486,7 @@ namespace Mivolor.VMS.WebBase
         private AspxRequestInfo _requestInfo;
 
         private int _statusCode;
-        private Dictionary<String, String> _responseHeaders;
+        private List<KeyValuePair<String, String>> _responseHeaders;
         private IList<byte[]> _responseBodyBytes;
 
         private String[] _knownRequestHeaders;
@@ -504,7 +511,7 @@ namespace Mivolor.VMS.WebBase
             _appPhysPath = AppDomain.CurrentDomain.GetData(".appPath").ToString();
             _appVirtPath = AppDomain.CurrentDomain.GetData(".appVPath").ToString();
 
-            _responseHeaders = new Dictionary<string, string>();
+            _responseHeaders = new List<KeyValuePair<String, String>>();
             _responseBodyBytes = new List<byte[]>();
 
             // Must run before any path getter, as it splits "dir" and "/rest" out of _page.
@@ -687,12 +694,13 @@ namespace Mivolor.VMS.WebBase
 
         public override void SendKnownResponseHeader(int index, string value)
         {
-            _responseHeaders[HttpWorkerRequest.GetKnownResponseHeaderName(index)] = value;
+            _responseHeaders.Add(new KeyValuePair<String, String>(HttpWorkerRequest.GetKnownResponseHeaderName(index), value));
         }
 
         public override void SendUnknownResponseHeader(string name, string value)
         {
-            _responseHeaders[name] = value;
+            // A list, not a map: a name such as Set-Cookie may come several times.
+            _responseHeaders.Add(new KeyValuePair<String, String>(name, value));
         }
 
         /// <summary>
@@ -812,7 +820,7 @@ namespace Mivolor.VMS.WebBase
             }
         }
 
-        private void SendHeaders(int statusCode, Dictionary<String, String> headers, int contentLength, bool keepAlive)
+        private void SendHeaders(int statusCode, List<KeyValuePair<String, String>> headers, int contentLength, bool keepAlive)
         {
             _requestInfo.SetStatusCode(statusCode);
 
