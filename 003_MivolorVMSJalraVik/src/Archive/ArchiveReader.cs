@@ -243,8 +243,10 @@ namespace Mivolor.VMS.JalraVik.Archive
             _recompression = recompression;
             SetStateAsync(ArchiveReaderStateType.Initializing);
             ConfigureCameraStates(cameraIds);
-            // Handler suppressed because the state-change calls that follow notify the viewer
-            // anyway.
+            // A new init reads the limits afresh, since an archive may have been opened since the
+            // last load. Handler suppressed because the state-change calls that follow notify the
+            // viewer anyway.
+            _lastLimitsLoadAsync = DateTime.MinValue;
             UpdateLimitsIfNeedAsync(true);
             ReadFirstFramesAsync(time, direction, roi, true);
             if (restartPlay)
