@@ -98,6 +98,7 @@ namespace Mivolor.VMS
             catch { }
 
             ConfigFileName = DEFAULT_CONFIG_FILE_NAME;
+            FlagsFileName = DEFAULT_FLAGS_FILE_NAME;
             BrandName = "Mivolor";
             ProductShortName = "Mivolor VMS";
             ProductLongName = "Mivolor Video Management System";

@@ -126,6 +126,22 @@ namespace Mivolor.VMS
         {
             return (value == null) || (value == false);
         }
+
+        /// <summary>
+        /// The string's first characters, at most maxLength of them.
+        /// </summary>
+        public static string CutString(this string str, int maxLength)
+        {
+            return str.Length > maxLength ? str.Substring(0, maxLength) : str;
+        }
+
+        /// <summary>
+        /// Whether all bits of the flag are set in the value.
+        /// </summary>
+        public static bool IsSet(this Enum value, Enum flag)
+        {
+            return value.HasFlag(flag);
+        }
     }
     #endregion
 }

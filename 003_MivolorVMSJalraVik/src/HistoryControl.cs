@@ -280,7 +280,7 @@ namespace Mivolor.VMS.JalraVik
 			ServerConnection connection = ServerConnectionManager.GetConnections().FirstOrDefault();
 			if( connection != null )
 			{
-				using( var form = new Forms.SelectViewProfileForm( connection.ViewProfiles ) )
+				using( var form = new SelectViewProfileForm( connection.ViewProfiles ) )
 				{
 					if( form.ShowDialog( this ) == DialogResult.OK )
 					{

@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using Mivolor.VMS.Client;
 using Mivolor.VMS.Client.WinForms;
-using Mivolor.VMS.Resources.Localization;
 
 namespace Mivolor.VMS.JalraVik
 {

@@ -242,7 +242,6 @@ namespace Mivolor.VMS.JalraVik
 		}
 	}
 
-	public delegate void ManagerPanelRestoreMinimizeHandler(ManagerPanel sender, ManagerPanelRestoreMinimizeEventArgs args);
 	public class ManagerPanelRestoreMinimizeEventArgs : EventArgs
 	{
 		public readonly int Index;

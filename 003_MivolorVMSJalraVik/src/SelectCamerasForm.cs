@@ -261,7 +261,7 @@ namespace Mivolor.VMS.JalraVik
         {
             // Only checked Camera nodes present in the tree now are returned, so with a search
             // active, cameras filtered out are not included.
-            _values = tree.Nodes.GetCheckedNodeIDs(typeof(Camera));
+            _values = TreeOperations.GetCheckedNodeIDs(tree.Nodes, new[] { typeof(Camera) });
 
             // No check is made, so an empty result still closes with OK.
             DialogResult = DialogResult.OK;

@@ -47,7 +47,7 @@ namespace Mivolor.VMS.Web
             Thread.CurrentThread.CurrentUICulture = InterfaceCulture;
         }
 
-        private static CultureInfo LoadInterfaceLanguage(KeyValueConfigurationCollection appSettings)
+        internal static CultureInfo LoadInterfaceLanguage(KeyValueConfigurationCollection appSettings)
         {
             // The setting is matched case-insensitively by English name or two-letter code; a
             // missing key gives an empty string.

@@ -1,6 +1,6 @@
 namespace Mivolor.VMS.JalraVik.Archive
 {
-	using RSArchivePlayer.Properties;
+	using JalraVik.Properties;
 	using System;
 	using System.ComponentModel;
 	using System.Drawing;

@@ -296,7 +296,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 
         public void Init(DateTime time, SequenceDirection direction)
         {
-            _archiveReader.Init(_matrixManager.GetCameraIds(), time, null, direction, _recompression);
+            _archiveReader.Init(_matrixManager.GetCameraIds(), time, null, direction, _recompression, false);
         }
 
         public void SetEmptyCellCamera(Guid newCameraId)
@@ -401,7 +401,7 @@ namespace Mivolor.VMS.JalraVik.Archive
             {
                 _matrixManager.UpdateCellCamera(dest, cameraId);
 
-                _archiveReader.Init(_matrixManager.GetCameraIds(), time, new ArchiveCameraRoi(cameraId, roi), SequenceDirection.Backward, _recompression);
+                _archiveReader.Init(_matrixManager.GetCameraIds(), time, new ArchiveCameraRoi(cameraId, roi), SequenceDirection.Backward, _recompression, false);
 
                 // SelectionChanged is raised only if the replaced cell is the selected one.
                 if (dest == matrixControl.SelectedIndex)
@@ -418,7 +418,7 @@ namespace Mivolor.VMS.JalraVik.Archive
         {
             // A restart always plays Backward from _reloadTime with no region of interest,
             // whatever the previous direction was.
-            _archiveReader.Init(_matrixManager.GetCameraIds(), _reloadTime, null, SequenceDirection.Backward, _recompression);
+            _archiveReader.Init(_matrixManager.GetCameraIds(), _reloadTime, null, SequenceDirection.Backward, _recompression, false);
         }
 
         public void Play(SequenceDirection direction)

@@ -265,7 +265,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 		{
 			var newAllowedByLimitsCameraIds = _archiveControl.Limits.Select(l => l.CameraID).ToList();
 			// Rebuilds only when the list of camera IDs differs from the last snapshot.
-			bool equal = Utility.ListOfTExtension.AreItemsEqual(_allowedByLimitsCameraIds, newAllowedByLimitsCameraIds);
+			bool equal = ListOfTExtension.AreItemsEqual(_allowedByLimitsCameraIds, newAllowedByLimitsCameraIds);
 			if (!equal)
 				Reload();
 		}

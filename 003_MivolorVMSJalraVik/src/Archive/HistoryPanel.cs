@@ -169,7 +169,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 		/// </summary>
 		private void InitializeComponent()
 		{
-			this.managerPanel = new Mivolor.VMS.JalraVik.Archive.ManagerPanel();
+			this.managerPanel = new Mivolor.VMS.JalraVik.ManagerPanel();
 			this.SuspendLayout();
 			// 
 			// managerPanel
@@ -180,7 +180,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 			this.managerPanel.Name = "managerPanel";
 			this.managerPanel.Size = new System.Drawing.Size( 186, 470 );
 			this.managerPanel.TabIndex = 0;
-			this.managerPanel.ControlRestoreMinimize += new Mivolor.VMS.JalraVik.Archive.ManagerPanelRestoreMinimizeHandler( this.managerPanel_ControlRestoreMinimize );
+			this.managerPanel.ControlRestoreMinimize += new Mivolor.VMS.JalraVik.ManagerPanelRestoreMinimizeHandler( this.managerPanel_ControlRestoreMinimize );
 			// 
 			// HistoryPanel
 			// 

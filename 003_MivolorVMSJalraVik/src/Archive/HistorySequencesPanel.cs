@@ -224,14 +224,14 @@ namespace Mivolor.VMS.JalraVik.Archive {
 			if (sequence != null) {
 				// Starting at the record start reads forward; jumping to the end reads backward
 				// from the record end.
-				_archiveControl.Init(sequence.RecordStart, SequenceDirection.Up);
+				_archiveControl.Init(sequence.RecordStart, SequenceDirection.Forward);
 			}
 		}
 
 		private void GoToSequenceEnd(TreeNode node) {
 			var sequence = node.Tag as CameraSequence;
 			if (sequence != null) {
-				_archiveControl.Init(sequence.RecordEnd, SequenceDirection.Down);
+				_archiveControl.Init(sequence.RecordEnd, SequenceDirection.Backward);
 			}
 		}
 		#endregion Private Methods

@@ -66,7 +66,7 @@ namespace Mivolor.VMS.JalraVik.Archive {
 		}
 
 		private string PrepareCameraName(Camera camera) {
-			var cameraName = camera.GetObjectName();
+			var cameraName = NamedObject.GetObjectName(camera);
 			// Texts longer than 60 characters are cut to 60 and get ".." appended, giving 62
 			// characters.
 			if (cameraName.Length > MAX_ITEM_LENGTH) {
