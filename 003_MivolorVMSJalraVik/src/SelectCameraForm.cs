@@ -21,6 +21,7 @@ namespace Mivolor.VMS.JalraVik
         private List<Guid>            _grayCameraIds;
         private List<CameraPeriod>    _limits;
         private bool                  _forceHideEmptyGroups;
+        private Camera                _accepted;
 
         #endregion
 
@@ -32,7 +33,9 @@ namespace Mivolor.VMS.JalraVik
         [Browsable(false)]
         public Camera Selected
         {
-            get { return tree.SelectedNode != null ? tree.SelectedNode.Tag as Camera : null; }
+            // After OK the accepted camera, as under Mono the tree drops its selection once the
+            // dialog has closed.
+            get { return tree.SelectedNode != null ? tree.SelectedNode.Tag as Camera : _accepted; }
             private set
             {
                 // Falls back to the first root node when the camera is not in the tree, so a
@@ -297,6 +300,12 @@ namespace Mivolor.VMS.JalraVik
         ///     Handles the Click event of the buttonOk control
         /// </summary>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data</param>
+        protected override void OnFormClosing(FormClosingEventArgs e)
+        {
+            _accepted = Selected;
+            base.OnFormClosing(e);
+        }
+
         private void buttonOk_Click(object sender, EventArgs e)
         {
             // Only a camera node counts; with a server or group node selected the user is prompted
@@ -332,7 +341,7 @@ namespace Mivolor.VMS.JalraVik
         private void tree_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)
         {
             // A double-click accepts only when the clicked node is the selected camera node.
-            if (Selected == null || e.Node != tree.SelectedNode)
+            if (Selected == null || (e != null && e.Node != tree.SelectedNode))
                 return;
 
             DialogResult = DialogResult.OK;

@@ -12,8 +12,14 @@ namespace Mivolor.VMS.JalraVik
         private List<ViewProfile> _viewProfiles;
 
         /// <summary>
-        /// The profile of the selected node, or null when nothing is selected. Node tags are always
-        /// ViewProfile, as set in InitForm.
+        /// The profile accepted with OK; under Mono the tree drops its selection once the dialog
+        /// has closed.
+        /// </summary>
+        private ViewProfile _accepted;
+
+        /// <summary>
+        /// The profile of the selected node, or null when nothing is selected (after OK, the
+        /// accepted one). Node tags are always ViewProfile, as set in InitForm.
         /// </summary>
         public ViewProfile Selected
         {
@@ -24,7 +30,7 @@ namespace Mivolor.VMS.JalraVik
                     return (ViewProfile)this.tree.SelectedNode.Tag;
                 }
 
-                return null;
+                return this._accepted;
             }
         }
 
@@ -67,6 +73,11 @@ namespace Mivolor.VMS.JalraVik
             }
 
             return true;
+        }
+
+        protected override void SaveDocument()
+        {
+            this._accepted = this.Selected;
         }
 
         private void tree_NodeMouseDoubleClick(object sender, TreeNodeMouseClickEventArgs e)

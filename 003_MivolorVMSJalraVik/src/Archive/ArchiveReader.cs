@@ -243,9 +243,8 @@ namespace Mivolor.VMS.JalraVik.Archive
             _recompression = recompression;
             SetStateAsync(ArchiveReaderStateType.Initializing);
             ConfigureCameraStates(cameraIds);
-            // A new init reads the limits afresh, since an archive may have been opened since the
-            // last load. Handler suppressed because the state-change calls that follow notify the
-            // viewer anyway.
+            // Handler suppressed because the state-change calls that follow notify the viewer
+            // anyway.
             _lastLimitsLoadAsync = DateTime.MinValue;
             UpdateLimitsIfNeedAsync(true);
             ReadFirstFramesAsync(time, direction, roi, true);
@@ -266,8 +265,9 @@ namespace Mivolor.VMS.JalraVik.Archive
 
         private void UpdateLimitsIfNeedAsync(bool suppressHandler)
         {
-            // Limits are reloaded at most once every 30 s. Setting MinValue in StopAsync forces
-            // the next call to reload.
+            // Limits are reloaded at most once every 30 s. Setting MinValue in StopAsync, InitAsync
+            // and UpdateAsync forces the next call to reload, as an archive may have been opened
+            // since.
             if ((DateTime.Now - _lastLimitsLoadAsync).TotalSeconds > LIMITS_RELOAD_TIME_SEC)
             {
                 _stateAsync.Limits = _cachedReader.GetLimitsSafe();
@@ -332,6 +332,7 @@ namespace Mivolor.VMS.JalraVik.Archive
             DateTime time = _stateAsync.GetMinOrCurrentTime();
             SetStateAsync(ArchiveReaderStateType.Initializing);
             ReConfigureCameraStates(allCameraIds, cameraIdsToReinit);
+            _lastLimitsLoadAsync = DateTime.MinValue;
             UpdateLimitsIfNeedAsync(true);
             // With no open stream there is nothing to patch, so it does a full forward read from
             // the current time instead.
