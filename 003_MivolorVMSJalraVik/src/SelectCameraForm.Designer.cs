@@ -83,6 +83,7 @@ namespace Mivolor.VMS.JalraVik
             // tableLayoutPanel
             // 
             resources.ApplyResources(this.tableLayoutPanel, "tableLayoutPanel");
+            this.tableLayoutPanel.RowStyles.Add(new System.Windows.Forms.RowStyle(System.Windows.Forms.SizeType.Percent, 100F));
             this.tableLayoutPanel.Controls.Add(this.labelItemInfo, 0, 3);
             this.tableLayoutPanel.Controls.Add(this.tree, 0, 0);
             this.tableLayoutPanel.Name = "tableLayoutPanel";

@@ -8,8 +8,8 @@ namespace Mivolor.VMS.Client
 {
     /// <summary>
     /// Lays its child controls (the cells) out as a matrix places them, marks the selected cell
-    /// and shows a maximized cell alone. A click selects a cell; a middle click maximizes or
-    /// restores it.
+    /// and shows a maximized cell alone. A click selects a cell and focuses it; a middle click
+    /// maximizes or restores it.
     /// </summary>
     public class ActiveMatrixViewControl : Control
     {
@@ -140,8 +140,10 @@ namespace Mivolor.VMS.Client
 
         private void cell_MouseDown(object sender, MouseEventArgs e)
         {
+            // The selected cell takes the focus, so that it gets the mouse wheel and the keys.
             int index = Controls.IndexOf((Control)sender);
             SelectedIndex = index;
+            ((Control)sender).Focus();
             if (e.Button == MouseButtons.Middle && MiddleButtonMaximizes && CanDeselectOrMaximize)
             {
                 MaximizedIndex = _maximizedIndex == -1 ? index : -1;

@@ -70,13 +70,20 @@ namespace Mivolor.VMS
         }
 
         /// <summary>
-        /// The camera's sequences that overlap the span, in ascending order.
+        /// The parts of the camera's sequences within the span, in ascending order; a sequence over
+        /// midnight gives a part to each day.
         /// </summary>
         public List<CameraSequence> GetSequences(Guid cameraId, DateTime timeFrom, DateTime timeTo)
         {
-            return _archives.SelectMany(archive => archive.GetSequences(cameraId))
+            List<CameraSequence> sequences = _archives.SelectMany(archive => archive.GetSequences(cameraId))
                 .Where(sequence => sequence.RecordEnd >= timeFrom && sequence.RecordStart <= timeTo)
                 .OrderBy(sequence => sequence.RecordStart).ToList();
+            foreach (CameraSequence sequence in sequences)
+            {
+                sequence.RecordStart = sequence.RecordStart < timeFrom ? timeFrom : sequence.RecordStart;
+                sequence.RecordEnd = sequence.RecordEnd > timeTo ? timeTo : sequence.RecordEnd;
+            }
+            return sequences;
         }
 
         public void Close()
