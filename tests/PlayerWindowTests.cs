@@ -1,0 +1,311 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Windows.Forms;
+using Mivolor.VMS.Client;
+using Mivolor.VMS.Client.VideoExport;
+using Mivolor.VMS.Client.WinForms;
+using Mivolor.VMS.JalraVik;
+using Mivolor.VMS.JalraVik.Archive;
+using Xunit;
+using MainMenu = Mivolor.VMS.JalraVik.MainMenu;
+
+namespace Mivolor.VMS.Tests
+{
+    /// <summary>
+    /// The player's window, video grid and export, run under Xvfb.
+    /// </summary>
+    [Collection("player")]
+    public class PlayerWindowTests
+    {
+        private static readonly Guid Gate = new Guid("7b2e4d3c-0001-4f60-9b0c-000000000001");
+        private static readonly Guid Yard = new Guid("7b2e4d3c-0002-4f60-9b0c-000000000002");
+        private static readonly DateTime Start = TestDisk.Day.AddHours(10);
+
+        private static TestDisk WriteDisk()
+        {
+            var disk = new TestDisk();
+            disk.Writer.WriteSettings(new[] { new Camera { ID = Gate, Name = "Gate" }, new Camera { ID = Yard, Name = "Yard" } }, new CameraGroup[0]);
+            disk.Writer.WriteSequence(Gate, "Gate", Start, 10, TimeSpan.FromSeconds(1), RecordReason.Motion, false, false);
+            disk.Writer.WriteSequence(Yard, "Yard", Start, 10, TimeSpan.FromSeconds(1), RecordReason.Motion, false, false);
+            return disk;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>
+        /// Handles the window messages until the condition holds.
+        /// </summary>
+        private static void WaitUntil(Func<bool> condition)
+        {
+            for (int i = 0; i < 500 && !condition(); i++)
+            {
+                Application.DoEvents();
+                Thread.Sleep(20);
+            }
+            Assert.True(condition());
+        }
+
+        private static Bitmap Picture(ArchivePaintControl cell)
+        {
+            return cell.GetCurrentImageCopy();
+        }
+
+        [Fact]
+        public void MainWindowOpensAndClosesAnArchiveAndGoesFullscreen()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var form = new MainForm())
+            {
+                form.Show();
+                Assert.Equal("Mivolor VMS Archive Player", form.Text);
+
+                typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+                Assert.Equal("Mivolor VMS Archive Player: " + disk.Name, form.Text);
+                Assert.True(Field<HistoryControl>(form, "historyControl").Visible);
+
+                form.FullScreen = true;
+                Assert.False(Field<MainMenu>(form, "mainMenu").Visible);
+                form.FullScreen = false;
+                Assert.True(Field<MainMenu>(form, "mainMenu").Visible);
+
+                form.CloseFile();
+                Assert.Equal("Mivolor VMS Archive Player", form.Text);
+                Assert.Empty(ServerConnectionManager.GetConnections());
+            }
+        }
+
+        [Fact]
+        public void ViewMenuStretchFollowsTheProfile()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var form = new MainForm())
+            {
+                form.Show();
+                typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+                var menu = Field<MainMenu>(form, "mainMenu");
+
+                Field<ToolStripMenuItem>(menu, "menuViewDoNotStretch").PerformClick();
+                Assert.Equal(ImageStretchType.None, UserProfileManager.CurrentProfile.ImageStretchType);
+                Assert.True(Field<ToolStripMenuItem>(menu, "menuViewDoNotStretch").Checked);
+
+                Field<ToolStripMenuItem>(menu, "menuViewStretchWithRatio").PerformClick();
+                Assert.Equal(ImageStretchType.All, UserProfileManager.CurrentProfile.ImageStretchType);
+                Assert.False(Field<ToolStripMenuItem>(menu, "menuViewDoNotStretch").Checked);
+                form.CloseFile();
+            }
+        }
+
+        [Fact]
+        public void ClosingTheWindowSavesTheProfileForTheNextStart()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "profile" + Guid.NewGuid().ToString("N"));
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", folder);
+            UserProfile before = UserProfileManager.CurrentProfile;
+            try
+            {
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    Field<HistoryControl>(form, "historyControl").ShowLeftPanel = false;
+                    form.Close();
+                }
+
+                UserProfileManager.SetCurrentProfile((UserProfile)typeof(UserProfileManager).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+                using (var form = new MainForm())
+                {
+                    form.Show();
+                    Assert.False(Field<HistoryControl>(form, "historyControl").ShowLeftPanel);
+                }
+            }
+            finally
+            {
+                UserProfileManager.SetCurrentProfile(before);
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", null);
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void StopArgumentClosesTheRunningPlayer()
+        {
+            string player = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mivolor.VMS.JalraVik.exe");
+            var running = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\"") { UseShellExecute = false, RedirectStandardError = true });
+            try
+            {
+                Thread.Sleep(4000);
+                Assert.False(running.HasExited, running.HasExited ? running.StandardError.ReadToEnd() : null);
+
+                var stop = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\" -stop") { UseShellExecute = false });
+                Assert.True(stop.WaitForExit(20000));
+                Assert.True(running.WaitForExit(5000));
+            }
+            finally
+            {
+                if (!running.HasExited)
+                {
+                    running.Kill();
+                }
+            }
+        }
+
+        [Fact]
+        public void InterfaceLanguageComesFromTheConfigurationFile()
+        {
+            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", Brand.ConfigFileName);
+            string saved = File.ReadAllText(config);
+            CultureInfo culture = Thread.CurrentThread.CurrentCulture;
+            CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            try
+            {
+                File.WriteAllText(config, saved.Replace("value=\"en\"", "value=\"ru\""));
+                typeof(MainForm).Assembly.GetType("Mivolor.VMS.JalraVik.RSArchivePlayerCulture").GetMethod("Initialize").Invoke(null, null);
+
+                Assert.Equal("ru-RU", Thread.CurrentThread.CurrentUICulture.Name);
+                Assert.Equal("ru-RU", CultureInfo.DefaultThreadCurrentCulture.Name);
+            }
+            finally
+            {
+                File.WriteAllText(config, saved);
+                Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
+            }
+        }
+
+        [Fact]
+        public void CellsOfTheProfileShowTheirCamerasFrames()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new ArchiveReaderControl { Size = new Size(640, 480) })
+            {
+                disk.Open();
+                ViewProfile profile = ViewProfile.CreateDefaultProfiles(Gate, true).Single(p => p.Name == "2 x 2");
+                profile.Cells[3].CameraID = Yard;
+
+                control.Init(profile, Start.AddSeconds(3), null, SequenceDirection.Forward);
+                List<ArchivePaintControl> cells = control.GetMatrixControl().Controls.Cast<ArchivePaintControl>().ToList();
+                WaitUntil(() => control.CurrentTime == Start.AddSeconds(3) && cells[3].GetCurrentImageSize() != Size.Empty);
+
+                Assert.Equal(4, cells.Count);
+                Assert.Equal(new[] { Gate, Guid.Empty, Guid.Empty, Yard }, control.GetCurrentProfile().Cells.Select(cell => cell.CameraID));
+                Assert.Equal(Size.Empty, cells[1].GetCurrentImageSize());
+                using (var shown = new Bitmap(new MemoryStream(Stubs.ArchiveWriter.DrawFrame("Gate", Start.AddSeconds(3)))))
+                using (Bitmap snapshot = control.GetCurrentImageCopy())
+                {
+                    Assert.Equal(shown.Size, snapshot.Size);
+                    Assert.Equal(shown.GetPixel(40, 20), snapshot.GetPixel(40, 20));
+                }
+
+                control.GetMatrixControl().SelectedIndex = 1;
+                control.SetSelectedCellCamera(Yard);
+                WaitUntil(() => cells[1].GetCurrentImageSize() != Size.Empty);
+                Assert.Equal(Yard, control.SelectedCameraID);
+            }
+        }
+
+        [Fact]
+        public void CameraGoesToTheFirstEmptyCellAndCellsSwapByDragging()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new ArchiveReaderControl())
+            {
+                disk.Open();
+                control.Init(ViewProfile.CreateDefaultProfiles(Gate, true).Single(p => p.Name == "2 x 2"), Start, null, SequenceDirection.Forward);
+
+                control.SetEmptyCellCamera(Yard);
+                Assert.Equal(new[] { Gate, Yard, Guid.Empty, Guid.Empty }, control.GetCurrentProfile().Cells.Select(cell => cell.CameraID));
+
+                object manager = Field<object>(control, "_matrixManager");
+                List<Control> cells = control.GetMatrixControl().Controls.Cast<Control>().ToList();
+                manager.GetType().GetMethod("DragAndDropEnd", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(manager, new object[] { cells[0], cells[3] });
+
+                Assert.Equal(new[] { Guid.Empty, Yard, Guid.Empty, Gate }, control.GetCurrentProfile().Cells.Select(cell => cell.CameraID));
+                Assert.Equal(3, control.GetMatrixControl().SelectedIndex);
+                Assert.Equal(Gate, control.SelectedCameraID);
+            }
+        }
+
+        [Fact]
+        public void ZoomStaysWithinItsLimitsAndOnlyAZoomedPictureMoves()
+        {
+            var glyph = new VideoGlyph(SystemFonts.DefaultFont);
+            var frame = new VideoFrame { CameraID = Gate, Time = Start, Data = Stubs.ArchiveWriter.DrawFrame("Gate", Start) };
+            Assert.True(glyph.Set(frame, new Rectangle(0, 0, 320, 240)));
+            var centre = new Point(160, 120);
+
+            Assert.False(glyph.Move(10, 10));
+            Assert.False(glyph.ZoomOut(centre));
+            int steps = 0;
+            while (glyph.ZoomIn(centre))
+            {
+                steps++;
+            }
+            Assert.Equal(6, steps);
+            Rectangle zoomed = glyph.GetImageRect();
+            Assert.Equal(new Size(2560, 1920), zoomed.Size);
+            Assert.True(glyph.Move(10, 10));
+            Assert.InRange(glyph.GetImageRect().X - zoomed.X, 9, 11);
+            Assert.True(glyph.Move(100000, 0));
+            Assert.Equal(0, glyph.GetImageRect().X);
+            Assert.False(glyph.Move(10, 0));
+
+            glyph.ResetZoom();
+            Assert.Equal(new Rectangle(0, 0, 320, 240), glyph.GetImageRect());
+            Assert.False(glyph.Set(new VideoFrame { Data = new byte[] { 1, 2, 3 } }, Rectangle.Empty));
+        }
+
+        [Fact]
+        public void VideoExportWritesTheFramesOfThePeriodAsAnAvi()
+        {
+            using (TestDisk disk = WriteDisk())
+            {
+                disk.Open();
+                string file = Path.Combine(disk.Name, "video.avi");
+                var configuration = new VideoExportConfiguration(Gate, Start.AddSeconds(2), Start.AddSeconds(6), new Size(320, 240));
+                using (var wizard = new VideoExportWizard(null, configuration) { FileName = file })
+                {
+                    Assert.Equal(5, wizard.Export());
+                }
+
+                byte[] avi = File.ReadAllBytes(file);
+                Assert.Equal("RIFF", Encoding.ASCII.GetString(avi, 0, 4));
+                Assert.Equal(5, BitConverter.ToInt32(avi, 48));
+                Assert.Equal(320, BitConverter.ToInt32(avi, 64));
+                Assert.Equal(240, BitConverter.ToInt32(avi, 68));
+                int chunks = 0;
+                for (int i = 0; (i = Encoding.ASCII.GetString(avi).IndexOf("00dc", i, StringComparison.Ordinal) + 1) > 0; chunks++)
+                {
+                }
+                Assert.Equal(5 * 2, chunks);
+            }
+        }
+
+        [Fact]
+        public void VideoExportRefusesAPeriodWithoutFrames()
+        {
+            using (TestDisk disk = WriteDisk())
+            {
+                disk.Open();
+                string file = Path.Combine(disk.Name, "video.avi");
+                foreach (var period in new[] { new[] { Start.AddSeconds(6), Start.AddSeconds(2) }, new[] { Start.AddHours(1), Start.AddHours(2) } })
+                {
+                    using (var wizard = new VideoExportWizard(null, new VideoExportConfiguration(Gate, period[0], period[1], Size.Empty)) { FileName = file })
+                    {
+                        Assert.Equal(0, wizard.Export());
+                    }
+                    Assert.False(File.Exists(file));
+                }
+            }
+        }
+    }
+}
