@@ -32,7 +32,7 @@ namespace Mivolor.VMS.Tests
         private static TestDisk WriteDisk()
         {
             var disk = new TestDisk();
-            disk.Writer.WriteSettings(new[] { new Camera { ID = Gate, Name = "Gate" }, new Camera { ID = Yard, Name = "Yard" } }, new CameraGroup[0]);
+            disk.Writer.WriteSettings(new[] { new Camera { ID = Gate, Name = "Gate" }, new Camera { ID = Yard, Name = "Yard", ReceiveAudio = true } }, new CameraGroup[0]);
             disk.Writer.WriteSequence(Gate, "Gate", Start, 10, TimeSpan.FromSeconds(1), RecordReason.Motion, false, false);
             disk.Writer.WriteSequence(Yard, "Yard", Start, 10, TimeSpan.FromSeconds(1), RecordReason.Motion, false, false);
             return disk;
@@ -210,6 +210,23 @@ namespace Mivolor.VMS.Tests
                 control.SetSelectedCellCamera(Yard);
                 WaitUntil(() => cells[1].GetCurrentImageSize() != Size.Empty);
                 Assert.Equal(Yard, control.SelectedCameraID);
+            }
+        }
+
+        [Fact]
+        public void SoundPlaysOnlyForACameraThatRecordsIt()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new ArchiveReaderControl())
+            {
+                disk.Open();
+
+                control.Init(Yard, true, Start);
+                Assert.True(control.GetPlayAudio());
+
+                control.Init(Gate, true, Start);
+                Assert.False(control.GetCanPlayAudio());
+                Assert.False(control.GetPlayAudio());
             }
         }
 

@@ -9,7 +9,7 @@ namespace Mivolor.VMS.Multimedia
 {
     /// <summary>
     /// Plays the sound of frames one after another on a thread of its own, through the
-    /// platform's sound player; without a sound device nothing is heard.
+    /// platform's sound player.
     /// </summary>
     public class AudioPlayerHelper : IDisposable
     {
@@ -17,6 +17,12 @@ namespace Mivolor.VMS.Multimedia
         /// Sound queued beyond this is dropped, so that it keeps up with the pictures.
         /// </summary>
         private const int MaxQueued = 4;
+
+        /// <summary>
+        /// Under Mono the sound player never returns when there is no sound device, so without one
+        /// (no /dev/snd) nothing is played.
+        /// </summary>
+        private static readonly bool HasSoundDevice = Environment.OSVersion.Platform != PlatformID.Unix || Directory.Exists("/dev/snd");
 
         private readonly BlockingCollection<byte[]> _queue = new BlockingCollection<byte[]>();
         private readonly Thread _thread;
@@ -36,7 +42,7 @@ namespace Mivolor.VMS.Multimedia
             {
                 foreach (AudioFrame frame in audioFrames)
                 {
-                    if (_queue.Count < MaxQueued)
+                    if (HasSoundDevice && _queue.Count < MaxQueued)
                     {
                         _queue.Add(frame.Data);
                     }
