@@ -56,11 +56,6 @@ namespace Mivolor.VMS.Tests
             Assert.True(condition());
         }
 
-        private static Bitmap Picture(ArchivePaintControl cell)
-        {
-            return cell.GetCurrentImageCopy();
-        }
-
         [Fact]
         public void MainWindowOpensAndClosesAnArchiveAndGoesFullscreen()
         {
