@@ -44,6 +44,14 @@ namespace Mivolor.VMS.Tests
         }
 
         /// <summary>
+        /// Opens the disk as the disk dialog's OK does.
+        /// </summary>
+        private static void OpenArchive(MainForm form, TestDisk disk)
+        {
+            typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+        }
+
+        /// <summary>
         /// Handles the window messages until the condition holds.
         /// </summary>
         private static void WaitUntil(Func<bool> condition)
@@ -65,7 +73,7 @@ namespace Mivolor.VMS.Tests
                 form.Show();
                 Assert.Equal("Mivolor VMS Archive Player", form.Text);
 
-                typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+                OpenArchive(form, disk);
                 Assert.Equal("Mivolor VMS Archive Player: " + disk.Name, form.Text);
                 Assert.True(Field<HistoryControl>(form, "historyControl").Visible);
 
@@ -87,7 +95,7 @@ namespace Mivolor.VMS.Tests
             using (var form = new MainForm())
             {
                 form.Show();
-                typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+                OpenArchive(form, disk);
                 var menu = Field<MainMenu>(form, "mainMenu");
 
                 Field<ToolStripMenuItem>(menu, "menuViewDoNotStretch").PerformClick();

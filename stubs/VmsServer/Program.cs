@@ -24,6 +24,11 @@ namespace Mivolor.VMS.Stubs
     {
         private static readonly Guid LPRModuleID = new Guid("12f7cda9-ec68-4fa0-a14f-f1c86e22088c");
 
+        private static readonly Dictionary<string, string> ContentTypes = new Dictionary<string, string>
+        {
+            { ".png", "image/png" }, { ".jpg", "image/jpeg" }, { ".js", "application/javascript" }, { ".css", "text/css" }, { ".htm", "text/html" },
+        };
+
         private readonly object _syncRoot = new object();
         private readonly XElement _data;
         private readonly string _webFolder;
@@ -112,11 +117,7 @@ namespace Mivolor.VMS.Stubs
             }
 
             string contentType;
-            var contentTypes = new Dictionary<string, string>
-            {
-                { ".png", "image/png" }, { ".jpg", "image/jpeg" }, { ".js", "application/javascript" }, { ".css", "text/css" }, { ".htm", "text/html" },
-            };
-            if (!contentTypes.TryGetValue(Path.GetExtension(file).ToLowerInvariant(), out contentType))
+            if (!ContentTypes.TryGetValue(Path.GetExtension(file).ToLowerInvariant(), out contentType))
             {
                 contentType = "application/octet-stream";
             }
