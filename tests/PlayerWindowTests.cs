@@ -2,12 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Mivolor.VMS.Client;
 using Mivolor.VMS.Client.VideoExport;
@@ -44,11 +47,36 @@ namespace Mivolor.VMS.Tests
         }
 
         /// <summary>
-        /// Opens the disk as the disk dialog's OK does.
+        /// Runs the action on the modal window of that type as soon as its message loop is idle.
+        /// </summary>
+        private static void WhenShown<T>(Action<T> action) where T : Form
+        {
+            EventHandler idle = null;
+            idle = (sender, e) =>
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(form => form.Modal && form.Visible);
+                if (dialog != null)
+                {
+                    Application.Idle -= idle;
+                    action(dialog);
+                }
+            };
+            Application.Idle += idle;
+        }
+
+        /// <summary>
+        /// Opens the disk through File > Open's disk dialog, which lists it in place of the drives.
         /// </summary>
         private static void OpenArchive(MainForm form, TestDisk disk)
         {
-            typeof(MainForm).GetMethod("OpenArchive", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { new List<string> { disk.Name } });
+            WhenShown<SelectDisksForm>(dialog =>
+            {
+                var list = Field<CheckedListBox>(dialog, "listBox");
+                list.Items.Clear();
+                list.Items.Add(disk.Name, true);
+                Field<Button>(dialog, "buttonOk").PerformClick();
+            });
+            form.OpenArchive();
         }
 
         /// <summary>
@@ -140,10 +168,14 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
-        public void StopArgumentClosesTheRunningPlayer()
+        public void StopArgumentClosesTheRunningPlayerWhichSavesItsProfile()
         {
             string player = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Mivolor.VMS.JalraVik.exe");
-            var running = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\"") { UseShellExecute = false, RedirectStandardError = true });
+            string folder = Path.Combine(Path.GetTempPath(), "profile" + Guid.NewGuid().ToString("N"));
+            var start = new ProcessStartInfo("mono", "\"" + player + "\"") { UseShellExecute = false, RedirectStandardError = true };
+            start.EnvironmentVariables["XDG_CONFIG_HOME"] = folder;
+            var running = Process.Start(start);
+            var other = Process.Start(new ProcessStartInfo("sh", "-c \"sleep 30\" \"" + player + "\"") { UseShellExecute = false });
             try
             {
                 Thread.Sleep(4000);
@@ -152,12 +184,18 @@ namespace Mivolor.VMS.Tests
                 var stop = Process.Start(new ProcessStartInfo("mono", "\"" + player + "\" -stop") { UseShellExecute = false });
                 Assert.True(stop.WaitForExit(20000));
                 Assert.True(running.WaitForExit(5000));
+                Assert.True(File.Exists(Path.Combine(folder, Brand.ProductShortName, "archivePlayer.profile")));
+                Assert.False(other.HasExited);
             }
             finally
             {
-                if (!running.HasExited)
+                foreach (Process process in new[] { running, other }.Where(process => !process.HasExited))
                 {
-                    running.Kill();
+                    process.Kill();
+                }
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
                 }
             }
         }
@@ -285,6 +323,118 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
+        public void CameraPickedInTheDialogGoesIntoTheSelectedCell()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var form = new Form())
+            using (var control = new ArchiveReaderControl { Parent = form })
+            {
+                disk.Open();
+                form.Show();
+                control.Init(ViewProfile.CreateDefaultProfiles(Gate, true).Single(p => p.Name == "2 x 2"), Start, null, SequenceDirection.Forward);
+                control.GetMatrixControl().SelectedIndex = 1;
+
+                WhenShown<SelectCameraForm>(dialog =>
+                {
+                    var tree = Field<TreeView>(dialog, "tree");
+                    tree.SelectedNode = TreeOperations.FindNode(tree.Nodes, ServerConnectionManager.GetObject<Camera>(Yard));
+                    Field<Button>(dialog, "buttonOk").PerformClick();
+                });
+                Assert.True(control.SelectCamera());
+
+                Assert.Equal(new[] { Gate, Yard, Guid.Empty, Guid.Empty }, control.GetCurrentProfile().Cells.Select(cell => cell.CameraID));
+            }
+        }
+
+        [Fact]
+        public void GoToOpensTheChosenDateAndTime()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new ArchiveReaderControl())
+            {
+                disk.Open();
+                control.Init(Gate, false, Start);
+                WaitUntil(() => control.CurrentTime == Start);
+
+                WhenShown<ArchiveGoToForm>(dialog =>
+                {
+                    Field<DateTimePicker>(dialog, "pickerTime").Value = Start.AddSeconds(5);
+                    Field<Button>(dialog, "buttonOk").PerformClick();
+                });
+                control.GoToDateTime();
+
+                WaitUntil(() => control.CurrentTime == Start.AddSeconds(5));
+            }
+        }
+
+        [Fact]
+        public void SpeedPopUpSetsTheReadersSpeed()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new HistoryControl())
+            {
+                disk.Open();
+                control.InitTime(Gate, Start, false);
+                var toolbar = Field<HistoryPlayToolbar>(control, "toolStrip");
+
+                Field<ToolStripButton>(toolbar, "buttonSpeed").PerformClick();
+                using (ArchiveSpeedForm popUp = Application.OpenForms.OfType<ArchiveSpeedForm>().Single())
+                {
+                    Field<TrackBar>(popUp, "trackBar").Value = 24;
+                }
+
+                Assert.Equal(4, Field<ArchiveReaderControl>(control, "archiveReader").Speed);
+                Assert.Equal("4.00x", Field<ToolStripButton>(toolbar, "buttonSpeed").Text);
+            }
+        }
+
+        [Fact]
+        public void SnapshotIsSavedAsTheFrameShownAndCopiedAsAnImageOfItsOwn()
+        {
+            using (TestDisk disk = WriteDisk())
+            using (var control = new HistoryControl())
+            using (var menu = new HistoryExportMenu())
+            using (var shown = new Bitmap(new MemoryStream(Stubs.ArchiveWriter.DrawFrame("Gate", Start.AddSeconds(3)))))
+            {
+                disk.Open();
+                menu.SetHistoryControl(control);
+                control.InitTime(Gate, Start.AddSeconds(3), false);
+                WaitUntil(() => Field<ToolStripMenuItem>(menu, "buttonSave").Enabled && control.GetCurrentImageCopy() != null);
+                Directory.CreateDirectory(ImageExportHelper.ExportFolder);
+                string[] before = Directory.GetFiles(ImageExportHelper.ExportFolder);
+
+                Field<ToolStripMenuItem>(menu, "buttonSave").PerformClick();
+                string saved = Directory.GetFiles(ImageExportHelper.ExportFolder).Except(before).Single();
+                try
+                {
+                    using (var snapshot = new Bitmap(saved))
+                    {
+                        Assert.Equal(ImageFormat.Jpeg, snapshot.RawFormat);
+                        Assert.Equal(shown.Size, snapshot.Size);
+                        Assert.InRange(snapshot.GetPixel(40, 20).G - shown.GetPixel(40, 20).G, -8, 8);
+                    }
+                }
+                finally
+                {
+                    File.Delete(saved);
+                }
+
+                Field<ToolStripMenuItem>(menu, "buttonCopy").PerformClick();
+                Application.DoEvents();
+                var reader = Process.Start(new ProcessStartInfo("xclip", "-selection clipboard -t BITMAP -o") { UseShellExecute = false, RedirectStandardOutput = true });
+                var read = new MemoryStream();
+                Task copying = reader.StandardOutput.BaseStream.CopyToAsync(read);
+                WaitUntil(() => reader.HasExited);
+                copying.Wait();
+                read.Position = 0;
+                using (var copy = (Bitmap)new BinaryFormatter().Deserialize(read))
+                {
+                    Assert.Equal(shown.Size, copy.Size);
+                }
+            }
+        }
+
+        [Fact]
         public void VideoExportWritesTheFramesOfThePeriodAsAnAvi()
         {
             using (TestDisk disk = WriteDisk())
@@ -311,20 +461,31 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
-        public void VideoExportRefusesAPeriodWithoutFrames()
+        public void VideoExportRefusesAReversedPeriodAndWritesNothingWithoutFrames()
         {
             using (TestDisk disk = WriteDisk())
             {
                 disk.Open();
                 string file = Path.Combine(disk.Name, "video.avi");
-                foreach (var period in new[] { new[] { Start.AddSeconds(6), Start.AddSeconds(2) }, new[] { Start.AddHours(1), Start.AddHours(2) } })
+                using (var wizard = new VideoExportWizard(null, new VideoExportConfiguration(Gate, Start.AddSeconds(6), Start.AddSeconds(2), Size.Empty)) { FileName = file })
                 {
-                    using (var wizard = new VideoExportWizard(null, new VideoExportConfiguration(Gate, period[0], period[1], Size.Empty)) { FileName = file })
+                    string warning = null;
+                    WhenShown<Form>(box =>
                     {
-                        Assert.Equal(0, wizard.Export());
-                    }
-                    Assert.False(File.Exists(file));
+                        warning = box.Text;
+                        box.Close();
+                    });
+                    wizard.Show();
+                    wizard.AcceptButton.PerformClick();
+
+                    Assert.Equal(wizard.Text, warning);
                 }
+
+                using (var wizard = new VideoExportWizard(null, new VideoExportConfiguration(Gate, Start.AddHours(1), Start.AddHours(2), Size.Empty)) { FileName = file })
+                {
+                    Assert.Equal(0, wizard.Export());
+                }
+                Assert.False(File.Exists(file));
             }
         }
     }

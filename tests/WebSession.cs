@@ -40,7 +40,18 @@ namespace Mivolor.VMS.Tests
             Data = XElement.Load(Path.Combine(root, "stubs", "VmsServer", "data.xml"));
             var server = new VmsServer(Data, Path.Combine(root, "001_MivolorVMS", "src", "Web"));
             new Thread(() => server.Run(Address + "/")) { IsBackground = true }.Start();
-            new WebSession(this).Get("/Login.aspx");
+            for (int attempt = 0; ; attempt++)
+            {
+                try
+                {
+                    new WebSession(this).Get("/Login.aspx");
+                    break;
+                }
+                catch (WebException) when (attempt < 50)
+                {
+                    Thread.Sleep(100);
+                }
+            }
         }
     }
 

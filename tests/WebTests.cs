@@ -165,6 +165,18 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
+        public void NextSignInInTheSameSessionSeesOnlyItsOwnUsersData()
+        {
+            WebSession session = SignedIn();
+            Assert.Contains("id=\"ctl00_linkLPROwners\"", session.Page);
+
+            session.SignIn("operator", "operator");
+
+            Assert.EndsWith("/Default.aspx", session.Url);
+            Assert.DoesNotContain("linkLPROwners", session.Page);
+        }
+
+        [Fact]
         public void OwnerIsAddedChangedAndDeleted()
         {
             WebSession session = SignedIn();

@@ -1,9 +1,12 @@
 using System;
+using System.Threading;
 using System.Windows.Forms;
 using Mivolor.VMS.Client;
 using Mivolor.VMS.Install;
 using Mivolor.VMS.Multimedia;
 using Mivolor.VMS.JalraVik.Properties;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace Mivolor.VMS.JalraVik
 {
@@ -80,7 +83,29 @@ namespace Mivolor.VMS.JalraVik
                 }
             }
 
+            Program.CloseOnTerminateSignal();
             Application.Run(Program.MainForm);
+        }
+
+        /// <summary>
+        /// Закрытие главного окна по сигналу SIGTERM, как из меню "Выход": под Mono так приходит
+        /// CloseMainWindow от "-stop".
+        /// </summary>
+        private static void CloseOnTerminateSignal()
+        {
+            if (Environment.OSVersion.Platform != PlatformID.Unix)
+            {
+                return;
+            }
+
+            var signal = new UnixSignal(Signum.SIGTERM);
+            var thread = new Thread(() =>
+            {
+                signal.WaitOne();
+                Program.MainForm.BeginInvoke(new MethodInvoker(Program.MainForm.Close));
+            });
+            thread.IsBackground = true;
+            thread.Start();
         }
 
         /// <summary>

@@ -122,6 +122,7 @@ namespace Mivolor.VMS.JalraVik
             // 
             this.textFind.Name = "textFind";
             resources.ApplyResources(this.textFind, "textFind");
+            this.textFind.TextBox.MinimumSize = new System.Drawing.Size(150, 0);
             this.textFind.TextChanged += new System.EventHandler(this.textFind_TextChanged);
             // 
             // buttonClear

@@ -33,9 +33,9 @@ namespace Mivolor.VMS.JalraVik
         [Browsable(false)]
         public Camera Selected
         {
-            // After OK the accepted camera, as under Mono the tree drops its selection once the
+            // After OK the accepted camera, as under Mono the tree's selection changes once the
             // dialog has closed.
-            get { return tree.SelectedNode != null ? tree.SelectedNode.Tag as Camera : _accepted; }
+            get { return _accepted ?? (tree.SelectedNode != null ? tree.SelectedNode.Tag as Camera : null); }
             private set
             {
                 // Falls back to the first root node when the camera is not in the tree, so a
@@ -297,15 +297,20 @@ namespace Mivolor.VMS.JalraVik
         #region Event Handlers
 
         /// <summary>
-        ///     Handles the Click event of the buttonOk control
+        ///     Keeps the camera accepted with OK, before Mono changes the tree's selection
         /// </summary>
-        /// <param name="e">The <see cref="EventArgs"/> instance containing the event data</param>
+        /// <param name="e">The <see cref="FormClosingEventArgs"/> instance containing the event data</param>
         protected override void OnFormClosing(FormClosingEventArgs e)
         {
-            _accepted = Selected;
+            if (DialogResult == DialogResult.OK)
+                _accepted = Selected;
             base.OnFormClosing(e);
         }
 
+        /// <summary>
+        ///     Handles the Click event of the buttonOk control
+        /// </summary>
+        /// <param name="e">The <see cref="EventArgs"/> instance containing the event data</param>
         private void buttonOk_Click(object sender, EventArgs e)
         {
             // Only a camera node counts; with a server or group node selected the user is prompted

@@ -12,25 +12,30 @@ namespace Mivolor.VMS.JalraVik
         private List<ViewProfile> _viewProfiles;
 
         /// <summary>
-        /// The profile accepted with OK; under Mono the tree drops its selection once the dialog
+        /// The profile accepted with OK; under Mono the tree's selection changes once the dialog
         /// has closed.
         /// </summary>
         private ViewProfile _accepted;
 
         /// <summary>
-        /// The profile of the selected node, or null when nothing is selected (after OK, the
-        /// accepted one). Node tags are always ViewProfile, as set in InitForm.
+        /// After OK the accepted profile, else the one of the selected node, or null when nothing
+        /// is selected. Node tags are always ViewProfile, as set in InitForm.
         /// </summary>
         public ViewProfile Selected
         {
             get
             {
+                if (this._accepted != null)
+                {
+                    return this._accepted;
+                }
+
                 if (this.tree.SelectedNode != null)
                 {
                     return (ViewProfile)this.tree.SelectedNode.Tag;
                 }
 
-                return this._accepted;
+                return null;
             }
         }
 

@@ -30,6 +30,7 @@ namespace Mivolor.VMS.Stubs
         };
 
         private readonly object _syncRoot = new object();
+        private readonly object _drawRoot = new object();
         private readonly XElement _data;
         private readonly string _webFolder;
         private AspxResponder _responder;
@@ -219,6 +220,9 @@ namespace Mivolor.VMS.Stubs
                 return;
             }
 
+            // GDI+ under Mono is not safe for several pictures drawn at once
+            byte[] picture;
+            lock (_drawRoot)
             using (var bitmap = new Bitmap(320, 240))
             using (var graphics = Graphics.FromImage(bitmap))
             using (var font = new Font(FontFamily.GenericSansSerif, 14))
@@ -227,8 +231,10 @@ namespace Mivolor.VMS.Stubs
                 graphics.Clear(Color.FromArgb(40, 60, 80));
                 graphics.DrawString((string)camera.Element("Name") + Environment.NewLine + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), font, Brushes.White, 10, 10);
                 bitmap.Save(stream, ImageFormat.Jpeg);
-                Reply(context, 200, "image/jpeg", stream.ToArray());
+                picture = stream.ToArray();
             }
+
+            Reply(context, 200, "image/jpeg", picture);
         }
 
         /// <summary>

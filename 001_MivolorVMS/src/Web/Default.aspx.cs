@@ -174,16 +174,16 @@ namespace Mivolor.VMS.Web
                 var updateTimer = new Array();
                 for (var i = 1; i <= " + count.ToString() + @"; i++) {
                     if (navigator.userAgent.search('Firefox') >= 0)
-                    updateTimer[i] = setInterval('updateTimerfunc' + i, requestDelay);
+                    updateTimer[i] = setInterval('updateTimerfunc' + i + '()', requestDelay);
                     else
-                    updateTimer[i] = setInterval('updateTimerfunc' + i, requestDelay);
+                    updateTimer[i] = setInterval('updateTimerfunc' + i + '()', requestDelay);
                 }";
 
             for (int i = 1; i <= count; i++)
             {
                 script2 += @"
                     if (i == " + i.ToString() + @") {
-                        backgroundImage[i].onload = showForegroundImage" + i.ToString() + @";
+                        backgroundImage[i].onload = backgroundImage[i].onerror = showForegroundImage" + i.ToString() + @";
                     }";
             }
 

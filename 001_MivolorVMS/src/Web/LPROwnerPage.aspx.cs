@@ -100,6 +100,7 @@ namespace Mivolor.VMS.Web
             ShowCaption(value);
 
             buttonDelete.Enabled = buttonDelete.Visible = !Common.IsValueShouldBeAdded(value);
+            buttonDelete.OnClientClick = "return confirm(" + System.Web.HttpUtility.JavaScriptStringEncode(App_GlobalResources.Resources.LPROwnerPage_DeleteMessage, true) + ");";
 
             textID.Disabled = true;
             if (value == null)

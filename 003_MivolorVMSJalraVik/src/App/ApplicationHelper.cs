@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading;
 
 namespace Mivolor.VMS.Install
 {
@@ -57,24 +58,46 @@ namespace Mivolor.VMS.Install
             int currentId = Process.GetCurrentProcess().Id;
             foreach (Process process in Process.GetProcesses().Where(process => process.Id != currentId && IsPlayer(process)))
             {
-                if (!process.CloseMainWindow() || !process.WaitForExit(timeoutMs))
+                if (!process.CloseMainWindow() || !WaitForExit(process, timeoutMs))
                 {
                     process.Kill();
-                    process.WaitForExit(timeoutMs);
+                    WaitForExit(process, timeoutMs);
                 }
             }
         }
 
         /// <summary>
-        /// Under Mono a player's process is the runtime's, with the program file among its arguments.
+        /// Mono's Process.WaitForExit gives up at once on a process that is not its child, so the
+        /// end is awaited by polling.
+        /// </summary>
+        private static bool WaitForExit(Process process, int timeoutMs)
+        {
+            Stopwatch stopwatch = Stopwatch.StartNew();
+            while (!process.HasExited && stopwatch.ElapsedMilliseconds < timeoutMs)
+            {
+                Thread.Sleep(50);
+            }
+
+            return process.HasExited;
+        }
+
+        /// <summary>
+        /// Under Mono a player's process is the runtime's, with the program file as the first
+        /// argument that is not one of the runtime's options.
         /// </summary>
         private static bool IsPlayer(Process process)
         {
             string commandLineFile = "/proc/" + process.Id + "/cmdline";
             try
             {
-                return process.ProcessName == PlayerApplicationName || (File.Exists(commandLineFile) &&
-                    File.ReadAllText(commandLineFile).Split('\0').Any(argument => Path.GetFileName(argument) == PlayerApplicationName + ".exe"));
+                if (!File.Exists(commandLineFile))
+                {
+                    return process.ProcessName == PlayerApplicationName;
+                }
+
+                string[] arguments = File.ReadAllText(commandLineFile).Split('\0');
+                return Path.GetFileName(arguments[0]).StartsWith("mono") &&
+                    Path.GetFileName(arguments.Skip(1).FirstOrDefault(argument => !argument.StartsWith("-"))) == PlayerApplicationName + ".exe";
             }
             catch
             {

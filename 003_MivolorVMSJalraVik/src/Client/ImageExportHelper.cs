@@ -65,7 +65,8 @@ namespace Mivolor.VMS.Client
                 return;
             }
 
-            Clipboard.SetImage(image);
+            // The clipboard gets a copy of its own: Mono reads it only when another program asks.
+            Clipboard.SetImage(new Bitmap(image));
             if (disposeImage)
             {
                 image.Dispose();
