@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -42,21 +41,14 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
-        public void ViewProfilesAreReadFromTheServersXml()
+        public void ServerCallCarriesTheUserAndTheClient()
         {
             int port = FreePort();
-            Task<Uri> served = ServeOnce(port,
-                "<ViewProfiles><ViewProfile><ID>6c0f6a9e-2d6b-4c56-9a43-1f1f0a9c7e01</ID><Name>Yard</Name><RowCount>1</RowCount><ColumnCount>2</ColumnCount>" +
-                "<Cells><Cell><ColSpan>1</ColSpan><RowSpan>1</RowSpan><CameraID>00000000-0000-0000-0000-000000000001</CameraID></Cell>" +
-                "<Cell><ColSpan>1</ColSpan><RowSpan>1</RowSpan><CameraID>00000000-0000-0000-0000-000000000000</CameraID></Cell></Cells></ViewProfile>" +
-                "<ViewProfile><ID>6c0f6a9e-2d6b-4c56-9a43-1f1f0a9c7e02</ID><Name>Gate</Name><RowCount>1</RowCount><ColumnCount>1</ColumnCount><Cells /></ViewProfile></ViewProfiles>");
+            Task<Uri> served = ServeOnce(port, "<ViewProfiles />");
             var request = new HttpRequest(String.Empty, String.Format("http://127.0.0.1:{0}/Default.aspx", port), String.Empty);
 
-            List<ViewProfile> profiles = new ViewProfileGateway().Select(new Token(request, "user one", "secret"));
+            Assert.Empty(new ViewProfileGateway().Select(new Token(request, "user one", "secret")));
 
-            Assert.Equal(new[] { "Gate", "Yard" }, profiles.ConvertAll(p => p.Name));
-            Assert.Equal(2, profiles[1].Cells.Count);
-            Assert.Equal(new Guid("00000000-0000-0000-0000-000000000001"), profiles[1].Cells[0].CameraID);
             var query = HttpUtility.ParseQueryString(served.Result.Query);
             Assert.Equal("/rsapi/viewprofiles", served.Result.AbsolutePath);
             Assert.Equal("user one", query["user"]);

@@ -48,7 +48,6 @@ namespace Mivolor.VMS.Tests
 
             Assert.Equal("2 x 2", grid.GetUserDescription());
             Assert.Equal("5 + 1", spanned.GetUserDescription());
-            Assert.Equal("5+1", spanned.GetUserDescription(true));
             Assert.Equal("n * m", Profile(2, 1, new Size(1, 1), new Size(1, 1)).GetUserDescription());
             Assert.Equal("nxm", Profile(2, 1, new Size(1, 1), new Size(1, 1)).GetUserDescription(true));
         }

@@ -52,7 +52,7 @@ namespace Mivolor.VMS
             { "12 + 1", "4x4 (2x2; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1; 1x1)" },
         };
 
-        private const string OtherLayout = "n * m";
+        private const string OTHER_LAYOUT = "n * m";
 
         public int RowCount { get; set; } = 1;
 
@@ -67,7 +67,7 @@ namespace Mivolor.VMS
         public string GetUserDescription(bool fileNameSafe = false)
         {
             string matrix = ToMatrixString();
-            string description = Layouts.FirstOrDefault(layout => layout.Value == matrix).Key ?? OtherLayout;
+            string description = Layouts.FirstOrDefault(layout => layout.Value == matrix).Key ?? OTHER_LAYOUT;
 
             return fileNameSafe ? description.Replace(" ", String.Empty).Replace('*', 'x') : description;
         }

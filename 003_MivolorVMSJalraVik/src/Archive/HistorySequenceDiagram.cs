@@ -13,7 +13,7 @@ namespace Mivolor.VMS.JalraVik.Archive
     /// </summary>
     public class HistorySequenceDiagram : UserControl
     {
-        private const int ScaleHeight = 14;
+        private const int SCALE_HEIGHT = 14;
         private ArchiveReaderControl _archiveControl;
         private int _scaleInMinutes = 24 * 60;
 
@@ -79,7 +79,7 @@ namespace Mivolor.VMS.JalraVik.Archive
             }
 
             List<CameraSequenceInfo> infos = _archiveControl.SequenceInfos;
-            float rowHeight = infos.Count == 0 ? 0 : (float)(Height - ScaleHeight) / infos.Count;
+            float rowHeight = infos.Count == 0 ? 0 : (float)(Height - SCALE_HEIGHT) / infos.Count;
             for (int i = 0; i < infos.Count; i++)
             {
                 using (var brush = new SolidBrush(HistoryColorHelper.GetColorByIndex(i)))
@@ -87,7 +87,7 @@ namespace Mivolor.VMS.JalraVik.Archive
                     foreach (CameraSequence sequence in infos[i].Sequences)
                     {
                         float left = ToX(sequence.RecordStart, start);
-                        e.Graphics.FillRectangle(brush, left, ScaleHeight + i * rowHeight + 1, Math.Max(1, ToX(sequence.RecordEnd, start) - left), Math.Max(1, rowHeight - 2));
+                        e.Graphics.FillRectangle(brush, left, SCALE_HEIGHT + i * rowHeight + 1, Math.Max(1, ToX(sequence.RecordEnd, start) - left), Math.Max(1, rowHeight - 2));
                     }
                 }
             }

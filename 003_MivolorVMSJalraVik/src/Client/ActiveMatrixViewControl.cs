@@ -13,7 +13,7 @@ namespace Mivolor.VMS.Client
     /// </summary>
     public class ActiveMatrixViewControl : Control
     {
-        private const int Border = 2;
+        private const int BORDER = 2;
         private Matrix _matrix = new Matrix(1, 1);
         private int _selectedIndex = -1;
         private int _maximizedIndex = -1;
@@ -119,7 +119,7 @@ namespace Mivolor.VMS.Client
                     int top = area.Height * location.Y / _matrix.Size.Height;
                     bounds = new Rectangle(left, top, area.Width * (location.X + size.Width) / _matrix.Size.Width - left, area.Height * (location.Y + size.Height) / _matrix.Size.Height - top);
                 }
-                bounds.Inflate(-Border, -Border);
+                bounds.Inflate(-BORDER, -BORDER);
                 cell.Bounds = bounds;
             }
         }
@@ -130,8 +130,8 @@ namespace Mivolor.VMS.Client
             if (_selectedIndex != -1 && Controls.Count > 1 && Controls[_selectedIndex].Visible)
             {
                 Rectangle frame = Controls[_selectedIndex].Bounds;
-                frame.Inflate(Border - 1, Border - 1);
-                using (var pen = new Pen(VisualScheme.GridSelectedCellColor, Border))
+                frame.Inflate(BORDER - 1, BORDER - 1);
+                using (var pen = new Pen(VisualScheme.GridSelectedCellColor, BORDER))
                 {
                     e.Graphics.DrawRectangle(pen, frame);
                 }

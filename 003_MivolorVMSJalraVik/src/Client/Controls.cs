@@ -41,7 +41,7 @@ namespace Mivolor.VMS.Client
     /// </summary>
     public class PanelCaptionControl : UserControl
     {
-        private const int IconSize = 9;
+        private const int ICON_SIZE = 9;
         private string _caption = string.Empty;
         private bool _showIcon = true;
         private bool _minimized;
@@ -74,13 +74,13 @@ namespace Mivolor.VMS.Client
 
         private Rectangle IconRect
         {
-            get { return new Rectangle(Width - IconSize - 5, (Height - IconSize) / 2, IconSize, IconSize); }
+            get { return new Rectangle(Width - ICON_SIZE - 5, (Height - ICON_SIZE) / 2, ICON_SIZE, ICON_SIZE); }
         }
 
         protected override void OnPaint(PaintEventArgs e)
         {
             base.OnPaint(e);
-            TextRenderer.DrawText(e.Graphics, _caption, Font, new Rectangle(3, 0, Width - IconSize - 10, Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
+            TextRenderer.DrawText(e.Graphics, _caption, Font, new Rectangle(3, 0, Width - ICON_SIZE - 10, Height), ForeColor, TextFormatFlags.VerticalCenter | TextFormatFlags.EndEllipsis);
             if (_showIcon)
             {
                 Rectangle icon = IconRect;

@@ -16,7 +16,7 @@ namespace Mivolor.VMS.Multimedia
         /// <summary>
         /// Sound queued beyond this is dropped, so that it keeps up with the pictures.
         /// </summary>
-        private const int MaxQueued = 4;
+        private const int MAX_QUEUED = 4;
 
         /// <summary>
         /// Under Mono the sound player never returns when there is no sound device, so without one
@@ -42,7 +42,7 @@ namespace Mivolor.VMS.Multimedia
             {
                 foreach (AudioFrame frame in audioFrames)
                 {
-                    if (HasSoundDevice && _queue.Count < MaxQueued)
+                    if (HasSoundDevice && _queue.Count < MAX_QUEUED)
                     {
                         _queue.Add(frame.Data);
                     }

@@ -56,7 +56,7 @@ namespace Mivolor.VMS.VideoTools
     /// </summary>
     public static class AviWriter
     {
-        private const int KeyFrameFlag = 0x10;
+        private const int KEY_FRAME_FLAG = 0x10;
 
         /// <param name="microSecondsPerFrame">How long each frame is shown.</param>
         public static void Write(string fileName, IList<byte[]> jpegFrames, int width, int height, int microSecondsPerFrame)
@@ -76,7 +76,7 @@ namespace Mivolor.VMS.VideoTools
                 writer.Write(microSecondsPerFrame);
                 writer.Write((int)((long)maxFrameSize * 1000000 / Math.Max(1, microSecondsPerFrame)));
                 writer.Write(0);
-                writer.Write(KeyFrameFlag);
+                writer.Write(KEY_FRAME_FLAG);
                 writer.Write(jpegFrames.Count);
                 writer.Write(0);
                 writer.Write(1);
@@ -137,7 +137,7 @@ namespace Mivolor.VMS.VideoTools
                 for (int i = 0; i < jpegFrames.Count; i++)
                 {
                     writer.Write(Encoding.ASCII.GetBytes("00dc"));
-                    writer.Write(KeyFrameFlag);
+                    writer.Write(KEY_FRAME_FLAG);
                     writer.Write(offsets[i]);
                     writer.Write(jpegFrames[i].Length);
                 }

@@ -132,7 +132,7 @@ namespace Mivolor.VMS.Client.WinForms
     /// </summary>
     public class MessagePainter
     {
-        private const int Margin = 3;
+        private const int MARGIN = 3;
         private readonly Font _font;
         private readonly List<string> _lines = new List<string>();
 
@@ -164,7 +164,7 @@ namespace Mivolor.VMS.Client.WinForms
 
             string text = string.Join(Environment.NewLine, _lines);
             Size size = Size.Ceiling(graphics.MeasureString(text, _font));
-            var box = new Rectangle(rect.Left + Margin, alignment == MessagePainterAlignment.ByUpperLeft ? rect.Top + Margin : rect.Bottom - Margin - size.Height, size.Width, size.Height);
+            var box = new Rectangle(rect.Left + MARGIN, alignment == MessagePainterAlignment.ByUpperLeft ? rect.Top + MARGIN : rect.Bottom - MARGIN - size.Height, size.Width, size.Height);
             if (drawBackground)
             {
                 using (var background = new SolidBrush(Color.FromArgb(128, Color.Black)))

@@ -12,7 +12,7 @@ namespace Mivolor.VMS.Client.WinForms
     public class VideoGlyph : BaseGlyph
     {
         public const float MaxZoom = 8;
-        private const float ZoomStep = 1.5f;
+        private const float ZOOM_STEP = 1.5f;
 
         private readonly object _syncRoot = new object();
         private readonly Font _font;
@@ -150,12 +150,12 @@ namespace Mivolor.VMS.Client.WinForms
 
         public bool ZoomIn(Point point)
         {
-            return SetZoom(Math.Min(_zoom * ZoomStep, MaxZoom), point);
+            return SetZoom(Math.Min(_zoom * ZOOM_STEP, MaxZoom), point);
         }
 
         public bool ZoomOut(Point point)
         {
-            return SetZoom(Math.Max(_zoom / ZoomStep, 1), point);
+            return SetZoom(Math.Max(_zoom / ZOOM_STEP, 1), point);
         }
 
         /// <summary>
