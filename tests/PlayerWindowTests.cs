@@ -203,23 +203,47 @@ namespace Mivolor.VMS.Tests
         [Fact]
         public void InterfaceLanguageComesFromTheConfigurationFile()
         {
-            string config = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "config", Brand.ConfigFileName);
-            string saved = File.ReadAllText(config);
+            // A copy of the program beside a configuration that names Russian, started in a domain
+            // of its own, so that neither the build output nor this domain changes.
+            string program = AppDomain.CurrentDomain.BaseDirectory;
+            string folder = Path.Combine(Path.GetTempPath(), "ru" + Guid.NewGuid().ToString("N"));
+            foreach (string subfolder in new[] { String.Empty, "ru", "config" })
+            {
+                Directory.CreateDirectory(Path.Combine(folder, subfolder));
+                foreach (string file in Directory.GetFiles(Path.Combine(program, subfolder)))
+                {
+                    File.Copy(file, Path.Combine(folder, subfolder, Path.GetFileName(file)));
+                }
+            }
+            string config = Path.Combine(folder, "config", Brand.ConfigFileName);
+            File.WriteAllText(config, File.ReadAllText(config).Replace("value=\"en\"", "value=\"ru\""));
             CultureInfo culture = Thread.CurrentThread.CurrentCulture;
             CultureInfo uiCulture = Thread.CurrentThread.CurrentUICulture;
+            AppDomain domain = AppDomain.CreateDomain("ru", null, new AppDomainSetup { ApplicationBase = folder });
             try
             {
-                File.WriteAllText(config, saved.Replace("value=\"en\"", "value=\"ru\""));
-                typeof(MainForm).Assembly.GetType("Mivolor.VMS.JalraVik.RSArchivePlayerCulture").GetMethod("Initialize").Invoke(null, null);
+                domain.DoCallBack(StartInTheConfiguredLanguage);
 
-                Assert.Equal("ru-RU", Thread.CurrentThread.CurrentUICulture.Name);
-                Assert.Equal("ru-RU", CultureInfo.DefaultThreadCurrentCulture.Name);
+                Assert.Equal("Открыть архив", domain.GetData("caption"));
             }
             finally
             {
-                File.WriteAllText(config, saved);
-                Thread.CurrentThread.CurrentCulture = CultureInfo.DefaultThreadCurrentCulture = culture;
-                Thread.CurrentThread.CurrentUICulture = CultureInfo.DefaultThreadCurrentUICulture = uiCulture;
+                AppDomain.Unload(domain);
+                Thread.CurrentThread.CurrentCulture = culture;
+                Thread.CurrentThread.CurrentUICulture = uiCulture;
+                Directory.Delete(folder, true);
+            }
+        }
+
+        /// <summary>
+        /// Sets the cultures as the player's start does and tells the disk dialog's caption.
+        /// </summary>
+        private static void StartInTheConfiguredLanguage()
+        {
+            RSArchivePlayerCulture.Initialize();
+            using (var dialog = new SelectDisksForm())
+            {
+                AppDomain.CurrentDomain.SetData("caption", dialog.Text);
             }
         }
 

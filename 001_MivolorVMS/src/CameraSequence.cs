@@ -18,7 +18,7 @@ namespace Mivolor.VMS
     {
         public static string ToShortUserString(this RecordReason reason)
         {
-            return "(" + reason.ToString().ToLowerInvariant() + ")";
+            return "(" + Web.App_GlobalResources.Resources.ResourceManager.GetString("RecordReason_" + reason) + ")";
         }
     }
 

@@ -49,6 +49,8 @@ namespace Mivolor.VMS.JalraVik
 			_fullScreenHelper = new FullscreenHelper(this);
 
 			InitializeComponent();
+			// The second strip starts where the first ends, as its width follows the font.
+			toolbar.SizeChanged += (sender, e) => historyMainToolbar.Left = toolbar.Right;
 
 			Text = string.Format(Properties.Resources.MainForm_CaptionX1, Brand.ProductShortName);
 			if (!Brand.IsDefault)

@@ -743,5 +743,41 @@ namespace Mivolor.VMS.JalraVik.Properties {
                 return ResourceManager.GetString("VideoExportWork_NoConnectionToServer", resourceCulture);
             }
         }
+
+        /// <summary>
+        ///   Looks up a localized string similar to ОК.
+        /// </summary>
+        internal static string Common_OK {
+            get {
+                return ResourceManager.GetString("Common_OK", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to С.
+        /// </summary>
+        internal static string VideoExportWizard_From {
+            get {
+                return ResourceManager.GetString("VideoExportWizard_From", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to По.
+        /// </summary>
+        internal static string VideoExportWizard_To {
+            get {
+                return ResourceManager.GetString("VideoExportWizard_To", resourceCulture);
+            }
+        }
+
+        /// <summary>
+        ///   Looks up a localized string similar to Экспорт.
+        /// </summary>
+        internal static string VideoExportWizard_Export {
+            get {
+                return ResourceManager.GetString("VideoExportWizard_Export", resourceCulture);
+            }
+        }
     }
 }

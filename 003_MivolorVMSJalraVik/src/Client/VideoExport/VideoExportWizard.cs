@@ -51,7 +51,7 @@ namespace Mivolor.VMS.Client.VideoExport
         private readonly DateTimePicker _pickerFrom = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd HH:mm:ss", Bounds = new Rectangle(70, 12, 180, 20) };
         private readonly DateTimePicker _pickerTo = new DateTimePicker { Format = DateTimePickerFormat.Custom, CustomFormat = "yyyy-MM-dd HH:mm:ss", Bounds = new Rectangle(70, 40, 180, 20) };
         private readonly TextBox _textFile = new TextBox { Bounds = new Rectangle(12, 78, 300, 20) };
-        private readonly Button _buttonExport = new Button { Text = "Export", Bounds = new Rectangle(237, 112, 75, 23) };
+        private readonly Button _buttonExport = new Button { Text = Resources.VideoExportWizard_Export, Bounds = new Rectangle(237, 112, 75, 23) };
 
         public VideoExportWizard(IWin32Window owner, IVideoExportConfiguration configuration)
         {
@@ -72,7 +72,7 @@ namespace Mivolor.VMS.Client.VideoExport
             {
                 _pickerFrom.Value = configuration.InitialFromTime;
                 _pickerTo.Value = configuration.InitialToTime;
-                Controls.AddRange(new Control[] { new Label { Text = "From", Bounds = new Rectangle(12, 15, 55, 20) }, _pickerFrom, new Label { Text = "To", Bounds = new Rectangle(12, 43, 55, 20) }, _pickerTo });
+                Controls.AddRange(new Control[] { new Label { Text = Resources.VideoExportWizard_From, Bounds = new Rectangle(12, 15, 55, 20) }, _pickerFrom, new Label { Text = Resources.VideoExportWizard_To, Bounds = new Rectangle(12, 43, 55, 20) }, _pickerTo });
             }
 
             var buttonBrowse = new Button { Text = "...", Bounds = new Rectangle(318, 77, 30, 22) };
