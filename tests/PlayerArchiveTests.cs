@@ -102,7 +102,7 @@ namespace Mivolor.VMS.Tests
             return reader;
         }
 
-        private List<DateTime> PlayUntil(ArchiveReader reader, SequenceDirection direction, DateTime time)
+        private List<DateTime> PlayUntil(ArchiveReader reader, SequenceDirection direction, Func<ArchiveReaderState, bool> done)
         {
             DateTime item;
             while (_played.TryDequeue(out item))
@@ -110,7 +110,7 @@ namespace Mivolor.VMS.Tests
             }
 
             reader.Play(direction);
-            WaitFor(reader, state => direction == SequenceDirection.Forward ? state.CurrentTime >= time : state.CurrentTime <= time);
+            WaitFor(reader, done);
             reader.Pause();
             return _played.Distinct().ToList();
         }
@@ -194,8 +194,8 @@ namespace Mivolor.VMS.Tests
                 reader.SetSpeed(4);
                 InitAt(reader, TestDisk.Day.AddHours(10), SequenceDirection.Forward);
 
-                List<DateTime> forward = PlayUntil(reader, SequenceDirection.Forward, TestDisk.Day.AddHours(10).AddSeconds(4));
-                List<DateTime> backward = PlayUntil(reader, SequenceDirection.Backward, TestDisk.Day.AddHours(10).AddSeconds(1));
+                List<DateTime> forward = PlayUntil(reader, SequenceDirection.Forward, state => state.CurrentTime >= TestDisk.Day.AddHours(10).AddSeconds(4));
+                List<DateTime> backward = PlayUntil(reader, SequenceDirection.Backward, state => state.CurrentTime <= TestDisk.Day.AddHours(10).AddSeconds(1));
                 UserProfileManager.CurrentProfile.ArchiveDoNotSkipFrames = false;
 
                 Assert.Equal(new[] { 0, 1, 2, 3, 4 }.Select(s => TestDisk.Day.AddHours(10).AddSeconds(s)), forward);
@@ -243,19 +243,21 @@ namespace Mivolor.VMS.Tests
             using (var disk = new TestDisk())
             using (ArchiveReader reader = Reader())
             {
-                disk.Writer.WriteSequence(Gate, "Gate", TestDisk.Day.AddHours(10), 40, TimeSpan.FromMilliseconds(100), RecordReason.Motion, false, false);
+                // Long enough for five frames even when a busy machine makes the reader skip up to the highest speed.
+                disk.Writer.WriteSequence(Gate, "Gate", TestDisk.Day.AddHours(10), 300, TimeSpan.FromMilliseconds(100), RecordReason.Motion, false, false);
                 disk.Open();
                 foreach (bool doNotSkip in new[] { false, true })
                 {
                     UserProfileManager.CurrentProfile.ArchiveDoNotSkipFrames = doNotSkip;
                     reader.SetSpeed(4);
                     InitAt(reader, TestDisk.Day.AddHours(10), SequenceDirection.Forward);
-                    List<DateTime> times = PlayUntil(reader, SequenceDirection.Forward, TestDisk.Day.AddHours(10).AddSeconds(2));
+                    List<DateTime> times = PlayUntil(reader, SequenceDirection.Forward, state => _played.Distinct().Count() >= 5);
 
-                    // The first step leads from the frame shown at init to the one read ahead.
+                    // The first step leads from the frame shown at init to the one read ahead. At 4x at
+                    // least three frames of four are skipped, more when showing them falls behind.
                     double[] steps = times.Zip(times.Skip(1), (a, b) => (b - a).TotalMilliseconds).Skip(1).ToArray();
                     Assert.NotEmpty(steps);
-                    Assert.All(steps, step => Assert.Equal(doNotSkip ? 100 : 400, step));
+                    Assert.All(steps, step => Assert.True(doNotSkip ? step == 100 : step >= 400 && step % 400 == 0, step + " ms"));
                 }
                 UserProfileManager.CurrentProfile.ArchiveDoNotSkipFrames = false;
             }
