@@ -104,6 +104,40 @@ namespace Mivolor.VMS.Tests
         }
 
         [Fact]
+        public void ArchiveShowsTheChosenCamerasFrameAtTheTimeGoneToAndRefusesABadDate()
+        {
+            WebSession session = SignedIn();
+            session.Get("/Archive.aspx");
+            session.Post("ctl00$MainContent$listCameras1", "ctl00$MainContent$listCameras1", Parking);
+
+            string page = session.Post(String.Empty, "ctl00$MainContent$textDateTime", "2026-12-13 10:00:00", "ctl00$MainContent$buttonGoTo", "Go to");
+            string position = Value(page, "hiddenPosition");
+            Assert.Equal("Parking", Caption(page, 1));
+            Assert.Equal(new DateTime(2026, 12, 13, 10, 0, 0), new DateTime(1970, 1, 1).AddMilliseconds(long.Parse(position)));
+            using (HttpWebResponse frame = session.Request(new Uri(Value(page, "hiddenField1")).PathAndQuery + "&time=" + position))
+            {
+                Assert.Equal("image/jpeg", frame.ContentType);
+            }
+
+            page = session.Post(String.Empty, "ctl00$MainContent$textDateTime", "2026-13-45 10:00", "ctl00$MainContent$buttonGoTo", "Go to");
+            Assert.Contains("alert('Invalid date and time format.')", page);
+            Assert.Equal(position, Value(page, "hiddenPosition"));
+
+            XElement camera = _server.Data.Element("Cameras").Elements().Single(c => (string)c.Element("ID") == Parking);
+            camera.Remove();
+            try
+            {
+                page = session.Post(String.Empty, "ctl00$MainContent$textDateTime", "2026-12-13 11:00:00", "ctl00$MainContent$buttonGoTo", "Go to");
+                Assert.Contains("alert('Cannot initialize the archive.", page);
+                Assert.Equal(String.Empty, Value(page, "hiddenField1"));
+            }
+            finally
+            {
+                _server.Data.Element("Cameras").Add(camera);
+            }
+        }
+
+        [Fact]
         public void ProfilesAreButtonsUpTo25AndAListAbove()
         {
             XElement profiles = _server.Data.Element("ViewProfiles");

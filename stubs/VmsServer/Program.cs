@@ -31,6 +31,7 @@ namespace Mivolor.VMS.Stubs
 
         private readonly object _syncRoot = new object();
         private readonly object _drawRoot = new object();
+        private readonly Dictionary<Guid, XElement> _playbacks = new Dictionary<Guid, XElement>();
         private readonly XElement _data;
         private readonly string _webFolder;
         private AspxResponder _responder;
@@ -163,7 +164,28 @@ namespace Mivolor.VMS.Stubs
             }
             else if (call == "snapshot")
             {
-                HandleSnapshot(context, context.Request.QueryString["id"]);
+                ReplyFrame(context, FindCamera(context.Request.QueryString["id"]), DateTime.Now);
+            }
+            else if (call == "archive/init")
+            {
+                // A playback keeps its camera; its frames are drawn at the times they are asked for.
+                XElement camera = FindCamera(context.Request.QueryString["id"]);
+                if (camera == null)
+                {
+                    Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown camera."));
+                    return;
+                }
+
+                Guid playbackId = Guid.NewGuid();
+                lock (_syncRoot)
+                {
+                    _playbacks[playbackId] = camera;
+                }
+                ReplyXml(context, new XElement("Result", playbackId));
+            }
+            else if (call == "archive/frame")
+            {
+                HandleArchiveFrame(context);
             }
             else if (call == "modules/getcanaccessmodule")
             {
@@ -207,13 +229,36 @@ namespace Mivolor.VMS.Stubs
             return _data.Element("Users").Elements("User").FirstOrDefault(u => (string)u.Attribute("Name") == name && (string)u.Attribute("Password") == password);
         }
 
-        /// <summary>
-        /// A picture of the camera's name and the current time.
-        /// </summary>
-        private void HandleSnapshot(HttpListenerContext context, string id)
+        private XElement FindCamera(string id)
         {
             Guid cameraId;
-            XElement camera = Guid.TryParse(id, out cameraId) ? _data.Element("Cameras").Elements("Camera").FirstOrDefault(c => (Guid)c.Element("ID") == cameraId) : null;
+            return Guid.TryParse(id, out cameraId) ? _data.Element("Cameras").Elements("Camera").FirstOrDefault(c => (Guid)c.Element("ID") == cameraId) : null;
+        }
+
+        /// <summary>
+        /// The frame of a playback that was started, at the archive time of the request.
+        /// </summary>
+        private void HandleArchiveFrame(HttpListenerContext context)
+        {
+            Guid playbackId;
+            XElement camera = null;
+            lock (_syncRoot)
+            {
+                if (!Guid.TryParse(context.Request.QueryString["playback"], out playbackId) || !_playbacks.TryGetValue(playbackId, out camera))
+                {
+                    Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown playback."));
+                    return;
+                }
+            }
+
+            ReplyFrame(context, camera, ArchiveGateway.TimeOrigin.AddMilliseconds(long.Parse(context.Request.QueryString["time"])));
+        }
+
+        /// <summary>
+        /// A picture of the camera's name and the time.
+        /// </summary>
+        private void ReplyFrame(HttpListenerContext context, XElement camera, DateTime time)
+        {
             if (camera == null)
             {
                 Reply(context, 404, "text/plain", Encoding.UTF8.GetBytes("Unknown camera."));
@@ -229,7 +274,7 @@ namespace Mivolor.VMS.Stubs
             using (var stream = new MemoryStream())
             {
                 graphics.Clear(Color.FromArgb(40, 60, 80));
-                graphics.DrawString((string)camera.Element("Name") + Environment.NewLine + DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"), font, Brushes.White, 10, 10);
+                graphics.DrawString((string)camera.Element("Name") + Environment.NewLine + time.ToString("yyyy-MM-dd HH:mm:ss.fff"), font, Brushes.White, 10, 10);
                 bitmap.Save(stream, ImageFormat.Jpeg);
                 picture = stream.ToArray();
             }

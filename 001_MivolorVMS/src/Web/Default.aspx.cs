@@ -197,7 +197,7 @@ namespace Mivolor.VMS.Web
                     }
                 
                     resizeCells();
-                }";
+                };";
 
             script += script1;
             script += script3;
@@ -205,7 +205,7 @@ namespace Mivolor.VMS.Web
             ClientScript.RegisterStartupScript(this.GetType(), SCRIPT_NAME, script, true);
         }
 
-        private ViewProfile GetCurrentProfile()
+        protected virtual ViewProfile GetCurrentProfile()
         {
             return ViewProfiles.FirstOrDefault(vp => vp.ID == GetCurrentProfileID());
         }
@@ -432,7 +432,7 @@ namespace Mivolor.VMS.Web
                 camera.Name;
         }
 
-        private Control FindControlRecursive(Control rootControl, string controlId)
+        protected Control FindControlRecursive(Control rootControl, string controlId)
         {
             if (rootControl.ID == controlId)
             {
