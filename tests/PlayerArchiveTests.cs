@@ -133,7 +133,9 @@ namespace Mivolor.VMS.Tests
         {
             _initializing = false;
             reader.Init(new List<Guid> { Gate }, time, null, direction, ArchiveRecompression.None, false);
-            return WaitFor(reader, state => _initializing && state.Type.In(ArchiveReaderStateType.Paused, ArchiveReaderStateType.NothingToShow));
+            // Only a state copied after the init began can be its outcome.
+            WaitFor(reader, state => _initializing);
+            return WaitFor(reader, state => state.Type.In(ArchiveReaderStateType.Paused, ArchiveReaderStateType.NothingToShow));
         }
 
         /// <summary>
