@@ -23,6 +23,7 @@ namespace Mivolor.VMS.WebBase
         private String _virtualAlias;
         private String _physicalDirectory;
         private AspxApplicationHost _applicationHost;
+        private readonly Object _syncRoot = new Object();
 
         #endregion
 
@@ -78,7 +79,7 @@ namespace Mivolor.VMS.WebBase
             // The runtime is given the path without leading slashes and the query without its "?",
             // e.g. "/a/b.aspx?x=1" becomes "a/b.aspx" and "x=1".
             var page = absolutePath.TrimStart(new char[] { '/' });
-            var query = context.Request.Url.Query.Replace("?", "");
+            var query = context.Request.Url.Query.Length > 0 ? context.Request.Url.Query.Substring(1) : String.Empty;
             var retry = true;
 
             var response = context.Response;
@@ -110,14 +111,21 @@ namespace Mivolor.VMS.WebBase
                         }
 
                         // ASP.NET unloads its domain on config or binary changes, so a fresh host
-                        // is created with the stored alias and directory.
-                        _applicationHost = (AspxApplicationHost)
-                            ApplicationHost.CreateApplicationHost(
-                                typeof(AspxApplicationHost),
-                                _virtualAlias,
-                                _physicalDirectory);
+                        // is created with the stored alias and directory, once: a request that
+                        // finds it already recreated by another one uses that host.
+                        lock (_syncRoot)
+                        {
+                            if (_applicationHost == host)
+                            {
+                                _applicationHost = (AspxApplicationHost)
+                                    ApplicationHost.CreateApplicationHost(
+                                        typeof(AspxApplicationHost),
+                                        _virtualAlias,
+                                        _physicalDirectory);
+                            }
 
-                        host = _applicationHost;
+                            host = _applicationHost;
+                        }
                         retry = false;
                     }
                 }
@@ -588,7 +596,7 @@ namespace Mivolor.VMS.WebBase
                 return -1;
             }
 
-            if (offset > size)
+            if (offset + size > buffer.Length)
             {
                 return -1;
             }
