@@ -99,6 +99,7 @@ namespace Mivolor.VMS
 
             ConfigFileName = DEFAULT_CONFIG_FILE_NAME;
             FlagsFileName = DEFAULT_FLAGS_FILE_NAME;
+            KeyFileName = DEFAULT_KEY_FILE_NAME;
             BrandName = "Mivolor";
             ProductShortName = "Mivolor VMS";
             ProductLongName = "Mivolor Video Management System";
@@ -134,10 +135,8 @@ namespace Mivolor.VMS
             {
                 if (Logo != null)
                 {
-                    using (var stream = new MemoryStream(Logo))
-                    {
-                        return Image.FromStream(stream);
-                    }
+                    // The stream stays open as long as the image, which reads from it.
+                    return Image.FromStream(new MemoryStream(Logo));
                 }
             }
             catch

@@ -42,7 +42,8 @@ namespace Mivolor.VMS.Web
         }
 
         /// <summary>
-        /// The password that the login page keeps in the forms ticket's user data.
+        /// The password, in the server's alternate form, that the login page keeps in the forms
+        /// ticket's user data.
         /// </summary>
         public static string GetPassword(IPrincipal principal)
         {

@@ -60,8 +60,9 @@ namespace Mivolor.VMS.Web
                     RegisterScript();
                 }
             }
-            catch
+            catch (Exception ex)
             {
+                Common.ShowError(this, App_GlobalResources.Resources._CannotLoadDataError, ex);
             }
         }
 

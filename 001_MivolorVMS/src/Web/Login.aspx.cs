@@ -40,7 +40,7 @@ namespace Mivolor.VMS.Web
             FormsAuthenticationTicket ticket = FormsAuthentication.Decrypt(cookie.Value);
             FormsAuthenticationTicket newTicket = new FormsAuthenticationTicket(
                 ticket.Version, ticket.Name, ticket.IssueDate, ticket.Expiration,
-                ticket.IsPersistent, LoginUser.Password);
+                ticket.IsPersistent, Common.HashPassword_Universal(LoginUser.UserName, LoginUser.Password));
             cookie.Value = FormsAuthentication.Encrypt(newTicket);
             System.Web.HttpContext.Current.Response.Cookies.Add(cookie);
         }

@@ -71,7 +71,7 @@ namespace Mivolor.VMS.Web
 			else
 			{
 				this.linkSurveillance.Visible = false;
-				this.listProfiles.Visible = loggedIn && !isProfileSelectionToolsVisible;
+				this.listProfiles.Visible = loggedIn && ViewProfiles.Count > MAX_PROFILE_BUTTONS;
 			}
 
 			if (loggedIn)
