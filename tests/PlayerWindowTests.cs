@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Drawing;
@@ -101,7 +102,17 @@ namespace Mivolor.VMS.Tests
                 form.Show();
                 Assert.Equal("Mivolor VMS Archive Player", form.Text);
 
+                // A handler that asks the manager from another thread is answered, each time.
+                var counts = new List<int>();
+                EventHandler ask = (sender, e) =>
+                {
+                    Task<int> count = Task.Run(() => ServerConnectionManager.GetConnections().Count);
+                    counts.Add(count.Wait(2000) ? count.Result : -1);
+                };
+                ServerConnectionManager.StateChanged += ask;
                 OpenArchive(form, disk);
+                ServerConnectionManager.StateChanged -= ask;
+                Assert.Equal(new[] { 0, 1 }, counts);
                 Assert.Equal("Mivolor VMS Archive Player: " + disk.Name, form.Text);
                 Assert.True(Field<HistoryControl>(form, "historyControl").Visible);
 
@@ -152,12 +163,22 @@ namespace Mivolor.VMS.Tests
                     form.Close();
                 }
 
-                UserProfileManager.SetCurrentProfile((UserProfile)typeof(UserProfileManager).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+                MethodInfo load = typeof(UserProfileManager).GetMethod("Load", BindingFlags.NonPublic | BindingFlags.Static);
+                UserProfileManager.SetCurrentProfile((UserProfile)load.Invoke(null, null));
                 using (var form = new MainForm())
                 {
                     form.Show();
                     Assert.False(Field<HistoryControl>(form, "historyControl").ShowLeftPanel);
                 }
+
+                // A file that names a type no setting holds is not read.
+                Field<Hashtable>(UserProfileManager.CurrentProfile, "_properties")["Other"] = new Version(1, 0);
+                UserProfileManager.Save();
+                Assert.True(((UserProfile)load.Invoke(null, null)).ArchiveShowLeftPanel);
+
+                // The closed windows' toolbars no longer follow the profile.
+                var handlers = (Delegate)typeof(UserProfileManager).GetField("StateChanged", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+                Assert.DoesNotContain(handlers?.GetInvocationList() ?? new Delegate[0], handler => handler.Target is HistoryMainToolbar);
             }
             finally
             {
@@ -367,6 +388,30 @@ namespace Mivolor.VMS.Tests
                 Assert.True(control.SelectCamera());
 
                 Assert.Equal(new[] { Gate, Yard, Guid.Empty, Guid.Empty }, control.GetCurrentProfile().Cells.Select(cell => cell.CameraID));
+            }
+
+            // The dialogs' trees: 2000 groups ten levels deep, each listed before its parent.
+            CameraGroup[] groups = Enumerable.Range(1, 2000).Reverse().Select(id => new CameraGroup { ID = new Guid(id, 0, 0, new byte[8]), GroupID = id > 200 ? new Guid(id - 200, 0, 0, new byte[8]) : Guid.Empty }).ToArray();
+            TreeNode root = TreeOperations.BuildTree(groups, new IGroupedObject[0], null, null);
+            Assert.Equal(200, root.Nodes.Count);
+            Assert.Equal(2000, TreeOperations.GetAllNodes(root.Nodes).Count());
+        }
+
+        [Fact]
+        public void CamerasCheckedInTheDialogAreKeptThroughASearch()
+        {
+            using (TestDisk disk = WriteDisk())
+            {
+                disk.Open();
+                WhenShown<SelectCamerasForm>(dialog =>
+                {
+                    var tree = Field<TreeView>(dialog, "tree");
+                    TreeOperations.FindNode(tree.Nodes, ServerConnectionManager.GetObject<Camera>(Yard)).Checked = true;
+                    Field<ToolStripTextBox>(dialog, "textFind").Text = "ya";
+                    Field<Button>(dialog, "buttonOk").PerformClick();
+                });
+
+                Assert.Equal(new[] { Gate, Yard }, ArchiveCameraSelector.SelectCameraIds(null, new List<Guid> { Gate }).OrderBy(id => id != Gate));
             }
         }
 

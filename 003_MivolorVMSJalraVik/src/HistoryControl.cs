@@ -507,9 +507,12 @@ namespace Mivolor.VMS.JalraVik
 
 		protected override void Dispose( bool disposing )
 		{
-			// Runs for finalizer calls too, and before base disposal, while the child controls
-			// still hold their current values.
-			SaveToProfile();
+			// Runs before base disposal, while the child controls still hold their current values;
+			// not for finalizer calls, which must not read other objects.
+			if( disposing )
+			{
+				SaveToProfile();
+			}
 
 			if( disposing && ( components != null ) )
 			{

@@ -54,8 +54,8 @@ namespace Mivolor.VMS.JalraVik
 
 			ShowButtons();
 
-			// Subscribes to a static event without a matching removal in Dispose, so the profile
-			// manager keeps a reference to this toolbar.
+			// A static event: Dispose removes the handler, so the profile manager does not keep
+			// this toolbar.
 			UserProfileManager.StateChanged += UserProfileManager_StateChanged;
 		}
 
@@ -204,6 +204,7 @@ namespace Mivolor.VMS.JalraVik
 		protected override void Dispose(bool disposing)
 		{
 			SetHistoryControl(null);
+			UserProfileManager.StateChanged -= UserProfileManager_StateChanged;
 
 			if (disposing && (components != null)) { components.Dispose(); }
 			base.Dispose(disposing);

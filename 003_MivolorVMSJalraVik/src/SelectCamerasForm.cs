@@ -31,7 +31,8 @@ namespace Mivolor.VMS.JalraVik
         [Browsable(false)]
         public List<Guid> Values
         {
-            // Holds the initial ids until OK, and the checked camera ids after OK.
+            // Holds the initial ids, kept in step with the checks on each rebuild, and the checked
+            // camera ids after OK.
             get { return _values; }
         }
 
@@ -110,6 +111,7 @@ namespace Mivolor.VMS.JalraVik
             // the first root node.
             Camera oldSelected = Selected;
             string text        = textFind.Text.ToLower();
+            _values            = GetCheckedCameraIds();
             
             tree.Nodes.Clear();
 
@@ -121,7 +123,7 @@ namespace Mivolor.VMS.JalraVik
                     BuildTreeWithSearch(text);
 
                 // Runs after the nodes exist. Checks are reapplied from _values on every rebuild,
-                // and _values changes only in buttonOk_Click.
+                // which takes the user's checks in the tree before it is cleared.
                 TreeOperations.CheckNodesByIDs(tree.Nodes, _values);
                 Selected = oldSelected;
             } //try
@@ -134,6 +136,16 @@ namespace Mivolor.VMS.JalraVik
                 tree.ExpandAll();
             else
                 CamerasTreeOperations.ExpandIfHasNoCameraChilds(tree.Nodes);
+        }
+
+        /// <summary>
+        /// The checked cameras: those of _values that the tree does not show now, and the checked
+        /// camera nodes of the tree.
+        /// </summary>
+        private List<Guid> GetCheckedCameraIds()
+        {
+            List<Guid> shownIds = TreeOperations.GetAllNodes(tree.Nodes).Select(node => node.Tag).OfType<Camera>().Select(camera => camera.ID).ToList();
+            return _values.Where(id => !shownIds.Contains(id)).Concat(TreeOperations.GetCheckedNodeIDs(tree.Nodes, new[] { typeof(Camera) })).ToList();
         }
 
         private void BuildTreeWithSearch(string text)
@@ -259,9 +271,9 @@ namespace Mivolor.VMS.JalraVik
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data</param>
         private void buttonOk_Click(object sender, EventArgs e)
         {
-            // Only checked Camera nodes present in the tree now are returned, so with a search
-            // active, cameras filtered out are not included.
-            _values = TreeOperations.GetCheckedNodeIDs(tree.Nodes, new[] { typeof(Camera) });
+            // The checked Camera nodes present in the tree now, and with a search active the
+            // checked cameras that it filters out.
+            _values = GetCheckedCameraIds();
 
             // No check is made, so an empty result still closes with OK.
             DialogResult = DialogResult.OK;

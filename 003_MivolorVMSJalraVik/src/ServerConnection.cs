@@ -171,7 +171,7 @@ namespace Mivolor.VMS.JalraVik
                 }
                 else
                 {
-                    var path86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Brand.ProductShortName, "settings.sdf");
+                    var path86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Brand.ProductShortName, "settings.sdf");
                     if (File.Exists(path86))
                     {
                         configPath = path86;

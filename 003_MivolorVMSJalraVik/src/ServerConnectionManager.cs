@@ -42,14 +42,14 @@ namespace Mivolor.VMS.JalraVik
             // half-built list.
             lock (ServerConnectionManager._syncRoot)
             {
-                DisposeConnections();
+                ServerConnectionManager._connections.ForEach(c => c.Dispose());
                 // Copies the argument, so later changes to the caller's list do not affect the
                 // manager.
                 ServerConnectionManager._connections = new List<ServerConnection>(connections);
             }
 
-            // Raised outside the lock so handlers can call back into the manager without waiting
-            // on it. DisposeConnections also raises it, so one call here fires the event twice.
+            // Raised once, outside the lock, so handlers can call back into the manager without
+            // waiting on it and see the new connections.
             ServerConnectionManager.OnStateChanged();
         }
 

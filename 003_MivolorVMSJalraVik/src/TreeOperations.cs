@@ -38,11 +38,11 @@ namespace Mivolor.VMS.JalraVik
                 cachedGroups.Add(group);
             }
 
-            // cnt caps the passes at about 10000, so a parent chain that never resolves throws
-            // instead of looping forever. iter wraps to 0 after the end of the list.
+            // cnt caps the passes over the list at about 10000, so a parent chain that never
+            // resolves throws instead of looping forever. iter wraps to 0 after the end of the list.
             for (int iter = 0, cnt = 10000; cachedGroups.Count > 0; )
             {
-                if (cnt-- < 0)
+                if (iter >= cachedGroups.Count && cnt-- < 0)
                 {
                     throw new InvalidOperationException(Resources.GroupSearchExceptionText);
                 }

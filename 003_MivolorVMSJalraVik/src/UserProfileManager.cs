@@ -1,4 +1,6 @@
 using System;
+using System.Collections;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ComponentModel;
 using System.IO;
@@ -63,6 +65,7 @@ namespace Mivolor.VMS.JalraVik
 
                 using (FileStream fs = new FileStream(ApplicationHelper.GetArchivePlayerAppSettingsFileName(), FileMode.OpenOrCreate)) {
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new ProfileBinder();
                     profile = (UserProfile)bf.Deserialize(fs);
 					profile.CheckProperties();
                 }
@@ -76,6 +79,20 @@ namespace Mivolor.VMS.JalraVik
 
         private static void currentProfile_PropertyChanged(object sender, PropertyChangedEventArgs e) {
             OnStateChanged();
+        }
+
+        /// <summary>
+        /// Lets the file name only the types that a profile holds: the profile, its table and the
+        /// strings, numbers, flags and enumerations of the settings; any other type fails the load.
+        /// </summary>
+        private sealed class ProfileBinder : SerializationBinder {
+            public override Type BindToType(string assemblyName, string typeName) {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type != null && (type == typeof(UserProfile) || type == typeof(Hashtable) || type == typeof(string) || type.IsPrimitive || type.IsEnum)) {
+                    return type;
+                }
+                throw new SerializationException(typeName);
+            }
         }
 
     }

@@ -171,7 +171,7 @@ namespace Mivolor.VMS.JalraVik.Archive
             // first visible frames.
             if ((newFrames.Count == 0) && (!IsEmpty))
             {
-                return Read(0);
+                return Read(1);
             }
             return newFrames;
         }

@@ -227,16 +227,17 @@ namespace Mivolor.VMS.JalraVik.Archive
 				var isAudioPlayerNeeded = audioPlayAllowedByState && this._playAudio;
 				var historyColorIndexChanged = this._historyColorIndexAsync != historyColorIndex;
 
-				// A ROI-only change sets none of these flags, so a new ROI is stored but only
-				// drawn at the next repaint caused by something else.
-				var needUiUpdate = imageChanged || cameraIdChanged || historyColorIndexChanged;
+				// A ROI-only change repaints too, so the outline follows it.
+				var needUiUpdate = imageChanged || cameraIdChanged || historyColorIndexChanged || roi != this._currentRoiAsync;
 
 				if (cameraIdChanged)
 				{
 					this._currentCameraIdAsync = cameraId;
-					// Closing on a camera switch keeps a frame of the previous camera from being
-					// shown under the new camera's header.
+					// Closing on a camera switch keeps a frame or unpack error of the previous
+					// camera from being shown under the new camera's header.
 					this._glyphVideo.Close();
+					this._errOrNullFrameInRowCountAsync = 0;
+					this._frameUnpackErrorAsync = null;
 				}
 
 				this._currentRoiAsync = roi;
@@ -435,8 +436,8 @@ namespace Mivolor.VMS.JalraVik.Archive
 
 		private void ProcessFrameUnpackError(Frame frame, string errorMessage)
 		{
-			// The counter is reset only by a successful Set, so a run of failures keeps adding up
-			// across frames of the same camera.
+			// The counter is reset by a successful Set and by a camera switch, so a run of failures
+			// keeps adding up across frames of the same camera.
 			this._errOrNullFrameInRowCountAsync++;
 			
 			// do not show consequent errors

@@ -268,6 +268,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 			bool equal = ListOfTExtension.AreItemsEqual(_allowedByLimitsCameraIds, newAllowedByLimitsCameraIds);
 			if (!equal)
 				Reload();
+			ShowLimitsInfo();
 		}
 
 		private void contextSelect_Click(object sender, System.EventArgs e)
