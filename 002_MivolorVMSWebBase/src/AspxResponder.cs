@@ -73,7 +73,7 @@ namespace Mivolor.VMS.WebBase
             var host = _applicationHost;
             if (host == null)
             {
-                throw new ObjectDisposedException("AspxNetEngine");
+                throw new ObjectDisposedException(typeof(AspxResponder).Name);
             }
 
             // The runtime is given the path without leading slashes and the query without its "?",
@@ -83,51 +83,49 @@ namespace Mivolor.VMS.WebBase
             var retry = true;
 
             var response = context.Response;
+            // At most two attempts: the first unload recreates the host and retries once; a
+            // second unload is rethrown.
+            while (true)
             {
-                // At most two attempts: the first unload recreates the host and retries once; a
-                // second unload is rethrown.
-                while (true)
+                try
                 {
-                    try
+                    // Disposing the request info after the call stops the host domain from
+                    // using the listener context once this request is over.
+                    using (var requestInfo = new AspxRequestInfo(context))
                     {
-                        // Disposing the request info after the call stops the host domain from
-                        // using the listener context once this request is over.
-                        using (var requestInfo = new AspxRequestInfo(context))
+                        if (!host.ProcessRequest(page, query, requestInfo))
                         {
-                            if (!host.ProcessRequest(page, query, requestInfo))
-                            {
-                                // A false result means the runtime threw; a plain 500 page is
-                                // written instead.
-                                ProcessInternalError(response, requestInfo);
-                            }
+                            // A false result means the runtime threw; a plain 500 page is
+                            // written instead.
+                            ProcessInternalError(response, requestInfo);
                         }
-                        break;
                     }
-                    catch (AppDomainUnloadedException)
+                    break;
+                }
+                catch (AppDomainUnloadedException)
+                {
+                    if (!retry)
                     {
-                        if (!retry)
+                        throw;
+                    }
+
+                    // ASP.NET unloads its domain on config or binary changes, so a fresh host
+                    // is created with the stored alias and directory, once: a request that
+                    // finds it already recreated by another one uses that host.
+                    lock (_syncRoot)
+                    {
+                        if (_applicationHost == host)
                         {
-                            throw;
+                            _applicationHost = (AspxApplicationHost)
+                                ApplicationHost.CreateApplicationHost(
+                                    typeof(AspxApplicationHost),
+                                    _virtualAlias,
+                                    _physicalDirectory);
                         }
 
-                        // ASP.NET unloads its domain on config or binary changes, so a fresh host
-                        // is created with the stored alias and directory, once: a request that
-                        // finds it already recreated by another one uses that host.
-                        lock (_syncRoot)
-                        {
-                            if (_applicationHost == host)
-                            {
-                                _applicationHost = (AspxApplicationHost)
-                                    ApplicationHost.CreateApplicationHost(
-                                        typeof(AspxApplicationHost),
-                                        _virtualAlias,
-                                        _physicalDirectory);
-                            }
-
-                            host = _applicationHost;
-                        }
-                        retry = false;
+                        host = _applicationHost;
                     }
+                    retry = false;
                 }
             }
         }
@@ -157,7 +155,7 @@ namespace Mivolor.VMS.WebBase
         /// </summary>
         private static void ProcessInternalError(HttpListenerResponse response, AspxRequestInfo requestInfo)
         {
-            response.StatusCode = 500;
+            response.StatusCode = (int)HttpStatusCode.InternalServerError;
             response.ContentType = "text/html; charset=utf-8";
 
             using (response.OutputStream)
@@ -165,7 +163,7 @@ namespace Mivolor.VMS.WebBase
                 var buffer = Encoding.UTF8.GetBytes(
                     String.Format("{0} {1}.",
                         (int)HttpStatusCode.InternalServerError,
-                        HttpStatusCode.InternalServerError.ToString()));
+                        HttpStatusCode.InternalServerError));
 
                 requestInfo.ResponseStream.Write(buffer, 0, buffer.Length);
             }
@@ -413,7 +411,7 @@ namespace Mivolor.VMS.WebBase
             }
         }
 
-        public String ProtocolSheme
+        public String ProtocolScheme
         {
             get
             {
@@ -606,11 +604,6 @@ namespace Mivolor.VMS.WebBase
                 return -1;
             }
 
-            if (size - offset > buffer.Length)
-            {
-                return -1;
-            }
-
             return _requestInfo.RequestStream.Read(buffer, offset, size);
         }
 
@@ -672,7 +665,7 @@ namespace Mivolor.VMS.WebBase
 
         public override string GetProtocol()
         {
-            return _requestInfo.ProtocolSheme;
+            return _requestInfo.ProtocolScheme;
         }
 
         public override string GetRemoteAddress()
@@ -749,8 +742,7 @@ namespace Mivolor.VMS.WebBase
 
             for (var i = 0; i < _responseBodyBytes.Count; ++i)
             {
-                var data = _responseBodyBytes[i];
-                SendResponse(data);
+                SendResponse(_responseBodyBytes[i]);
             }
 
             // Replaces the list so chunks already written are not sent again on the next flush.
@@ -834,7 +826,7 @@ namespace Mivolor.VMS.WebBase
 
             _requestInfo.AddResponseHeader("Server", "Mivolor Web Server");
             // RFC 1123 date in UTC, as HTTP expects.
-            _requestInfo.AddResponseHeader("Date", DateTime.Now.ToUniversalTime().ToString("R", System.Globalization.DateTimeFormatInfo.InvariantInfo));
+            _requestInfo.AddResponseHeader("Date", DateTime.UtcNow.ToString("R", System.Globalization.DateTimeFormatInfo.InvariantInfo));
 
             // Callers pass -1, so no Content-Length is set here and the listener picks the
             // framing.
