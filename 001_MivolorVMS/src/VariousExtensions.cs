@@ -32,7 +32,7 @@ namespace Mivolor.VMS
             return !In(thisObject, objectList);
         }
 
-        public static bool In(this string thisObject, StringComparison comparision, params string[] objectList)
+        public static bool In(this string thisObject, StringComparison comparison, params string[] objectList)
         {
             if (objectList == null)
             {
@@ -41,7 +41,7 @@ namespace Mivolor.VMS
 
             foreach (string item in objectList)
             {
-                if (thisObject.Equals(item, comparision))
+                if (thisObject.Equals(item, comparison))
                 {
                     return true;
                 }
@@ -50,9 +50,9 @@ namespace Mivolor.VMS
             return false;
         }
 
-        public static bool NotIn(this string thisObject, StringComparison comparision, params string[] objectList)
+        public static bool NotIn(this string thisObject, StringComparison comparison, params string[] objectList)
         {
-            return !In(thisObject, comparision, objectList);
+            return !In(thisObject, comparison, objectList);
         }
 
         public static bool IsEmptyOrWhiteSpace(this string str)

@@ -140,9 +140,9 @@ namespace Mivolor.VMS.Web
             int count = profile != null ? profile.Cells.Count : 0;
 
             string script = String.Empty;
-            string script1 = String.Empty;
-            string script2 = String.Empty;
-            string script3 = String.Empty;
+            string timersScript = String.Empty;
+            string handlersScript = String.Empty;
+            string onloadScript = String.Empty;
 
             for (int i = 1; i <= count; i++)
             {
@@ -164,7 +164,7 @@ namespace Mivolor.VMS.Web
                     }";
             }
 
-            script1 = @"
+            timersScript = @"
                 var requestDelay = 50;
 
                 var backgroundImage = new Array();
@@ -174,25 +174,22 @@ namespace Mivolor.VMS.Web
 
                 var updateTimer = new Array();
                 for (var i = 1; i <= " + count.ToString() + @"; i++) {
-                    if (navigator.userAgent.search('Firefox') >= 0)
-                    updateTimer[i] = setInterval('updateTimerfunc' + i + '()', requestDelay);
-                    else
                     updateTimer[i] = setInterval('updateTimerfunc' + i + '()', requestDelay);
                 }";
 
             for (int i = 1; i <= count; i++)
             {
-                script2 += @"
+                handlersScript += @"
                     if (i == " + i.ToString() + @") {
                         backgroundImage[i].onload = backgroundImage[i].onerror = showForegroundImage" + i.ToString() + @";
                     }";
             }
 
-            script3 = @"
+            onloadScript = @"
                 onload = function () {
                     for (var i = 1; i <= " + count.ToString() + @"; i++) {
                         if (document.getElementById('hiddenField' + i).value != 0) {
-                            " + script2 + @"
+                            " + handlersScript + @"
                             backgroundImage[i].src = getBackgroundImageUrl(i);
                         }
                     }
@@ -200,8 +197,8 @@ namespace Mivolor.VMS.Web
                     resizeCells();
                 };";
 
-            script += script1;
-            script += script3;
+            script += timersScript;
+            script += onloadScript;
 
             ClientScript.RegisterStartupScript(this.GetType(), SCRIPT_NAME, script, true);
         }
@@ -237,8 +234,8 @@ namespace Mivolor.VMS.Web
             hiddenCellCount.Value = matrix.CellCount.ToString();
 
 
-            int startTableRowsLocationY = -1;
-            TableRow tableRowYetIn = null;
+            int lastRowLocationY = -1;
+            TableRow tableRow = null;
             for (int cellIndex = 0; cellIndex < matrix.CellCount; cellIndex++)
             {
                 Point cellLocation = matrix.GetCellLocation(cellIndex);
@@ -252,13 +249,13 @@ namespace Mivolor.VMS.Web
                 int cellHeight = (100 * cellSize.Height) / matrix.Size.Height;
 
 
-                for (int i = 0; i < cellLocation.Y - startTableRowsLocationY; i++)
+                for (int i = 0; i < cellLocation.Y - lastRowLocationY; i++)
                 {
-                    tableRowYetIn = new TableRow();
-                    tableRowYetIn.ID = "tableRow" + (tableMain.Rows.Count + 1).ToString();
-                    tableMain.Rows.Add(tableRowYetIn);
+                    tableRow = new TableRow();
+                    tableRow.ID = "tableRow" + (tableMain.Rows.Count + 1).ToString();
+                    tableMain.Rows.Add(tableRow);
                 }
-                startTableRowsLocationY = cellLocation.Y;
+                lastRowLocationY = cellLocation.Y;
 
 
                 TableCell tableCell = new TableCell();
@@ -268,7 +265,7 @@ namespace Mivolor.VMS.Web
                 tableCell.ColumnSpan = cell.ColSpan;
                 tableCell.Style.Add("border", "1px solid #4f6983");
 
-                tableRowYetIn.Cells.Add(tableCell);
+                tableRow.Cells.Add(tableCell);
 
 
                 HtmlGenericControl divCaption = new HtmlGenericControl("div");

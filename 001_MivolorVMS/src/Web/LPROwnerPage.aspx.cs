@@ -129,11 +129,11 @@ namespace Mivolor.VMS.Web
             Token token = new Token(Request, System.Web.HttpContext.Current.User);
 
             // Заполнение списка
-            foreach (LPRGroup i in new LPRGroupsGateway().Select(token))
+            foreach (LPRGroup group in new LPRGroupsGateway().Select(token))
             {
-                ListItem li = new ListItem(i.Name, i.ID.ToString(), true);
-                li.Selected = value.GroupIDs.Contains(i.ID);
-                listGroups.Items.Add(li);
+                ListItem item = new ListItem(group.Name, group.ID.ToString(), true);
+                item.Selected = value.GroupIDs.Contains(group.ID);
+                listGroups.Items.Add(item);
             }
         }
 
@@ -205,11 +205,11 @@ namespace Mivolor.VMS.Web
             // Description
             owner.Description = textDescription.Value;
 
-            foreach (ListItem i in listGroups.Items)
+            foreach (ListItem item in listGroups.Items)
             {
-                if (i.Selected)
+                if (item.Selected)
                 {
-                    owner.GroupIDs.Add(Guid.Parse(i.Value));
+                    owner.GroupIDs.Add(Guid.Parse(item.Value));
                 }
             }
 

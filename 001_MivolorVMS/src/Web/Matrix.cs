@@ -21,7 +21,7 @@ namespace Mivolor.VMS.Web
     [TypeConverter(typeof(MatrixConverter))]
     public class Matrix
     {
-        #region Consttants And Stataic Members
+        #region Constants And Static Members
 
         /// <summary>
         /// Maximum number of cells by row(column).
@@ -167,7 +167,7 @@ namespace Mivolor.VMS.Web
         }
         #endregion
 
-        #region Overriden Members
+        #region Overridden Members
 
         /// <summary>
         /// Determines whether the specified <see cref="object"/> is equal to the current.

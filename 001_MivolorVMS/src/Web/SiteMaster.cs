@@ -108,7 +108,6 @@ namespace Mivolor.VMS.Web
 
 		private void imageButton_Command (object sender, CommandEventArgs e)
 		{
-			var imageButton = (ImageButton) sender;
 			// CommandName holds the target URL set when the button was built.
 			Response.RedirectPermanent (e.CommandName);
 		}

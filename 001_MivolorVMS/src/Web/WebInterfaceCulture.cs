@@ -22,16 +22,16 @@ namespace Mivolor.VMS.Web
                 // First looks for a config folder two levels above the application folder, then
                 // one level above.
                 var parentDirectory = Directory.GetParent(Directory.GetParent(HttpRuntime.AppDomainAppPath.TrimEnd('\\')).ToString()).ToString();
-                var ffGeneralConfigFilePath = Path.Combine(parentDirectory, "config", Brand.ConfigFileName);
-                if (!File.Exists(ffGeneralConfigFilePath))
+                var generalConfigFilePath = Path.Combine(parentDirectory, "config", Brand.ConfigFileName);
+                if (!File.Exists(generalConfigFilePath))
                 {
                     parentDirectory = Directory.GetParent(HttpRuntime.AppDomainAppPath.TrimEnd('\\')).ToString();
-                    ffGeneralConfigFilePath = Path.Combine(parentDirectory, "config", Brand.ConfigFileName);
+                    generalConfigFilePath = Path.Combine(parentDirectory, "config", Brand.ConfigFileName);
                 }
 
-                var ffGeneralConfigFileMap = new ExeConfigurationFileMap() { ExeConfigFilename = ffGeneralConfigFilePath };
-                var ffGeneralConfiguration = ConfigurationManager.OpenMappedExeConfiguration(ffGeneralConfigFileMap, ConfigurationUserLevel.None);
-                var appSettings = ffGeneralConfiguration.AppSettings;
+                var generalConfigFileMap = new ExeConfigurationFileMap() { ExeConfigFilename = generalConfigFilePath };
+                var generalConfiguration = ConfigurationManager.OpenMappedExeConfiguration(generalConfigFileMap, ConfigurationUserLevel.None);
+                var appSettings = generalConfiguration.AppSettings;
                 InterfaceCulture = LoadInterfaceLanguage(appSettings.Settings);
             }
             catch
@@ -51,14 +51,14 @@ namespace Mivolor.VMS.Web
         {
             // The setting is matched case-insensitively by English name or two-letter code; a
             // missing key gives an empty string.
-            string s = (appSettings["InterfaceLanguage"]?.Value ?? string.Empty).ToLower(CultureInfo.InvariantCulture);
-            switch (s)
+            string language = (appSettings["InterfaceLanguage"]?.Value ?? string.Empty).ToLower(CultureInfo.InvariantCulture);
+            switch (language)
             {
                 case "english":
                 case "en":
                     // A server culture of the same language is kept so its regional formats are
                     // used instead of the fixed default.
-                    return CultureInfo.CurrentCulture.TwoLetterISOLanguageName == "en" ? CultureInfo.CurrentCulture : new CultureInfo("en-GB") { };
+                    return CultureInfo.CurrentCulture.TwoLetterISOLanguageName == "en" ? CultureInfo.CurrentCulture : new CultureInfo("en-GB");
                 case "turkish":
                 case "tr":
                     // Turkish and Spanish use FallbackCultureInfo with "en" as its second
