@@ -229,7 +229,7 @@ namespace Mivolor.VMS.JalraVik
 			{
 				archiveReader.Speed = 1;
 			}
-			else if( archiveReader.Speed == 64 )
+			else if( archiveReader.Speed == ArchiveReaderConstants.MaxSpeed )
 			{
 			}
 			else
@@ -246,9 +246,9 @@ namespace Mivolor.VMS.JalraVik
 			// lower limit.
 			if( archiveReader.Speed == 1 )
 			{
-				archiveReader.Speed = 0.2;
+				archiveReader.Speed = ArchiveReaderConstants.MinSpeed;
 			}
-			else if( archiveReader.Speed == 0.2 )
+			else if( archiveReader.Speed == ArchiveReaderConstants.MinSpeed )
 			{
 			}
 			else

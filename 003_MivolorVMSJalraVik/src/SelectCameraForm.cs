@@ -174,9 +174,9 @@ namespace Mivolor.VMS.JalraVik
                 TreeNode serverNode = TreeOperations.BuildTree(connection.Configuration.CameraGroups.ToArray(), 
                                                                cameras.ToArray(),
                                                                SetCameraIconAndColor,
-                                                               (n, o) => n.ImageKey = "Folder");
+                                                               (n, o) => n.ImageKey = IconHelper16.FolderKey);
 
-                serverNode.ImageKey = serverNode.SelectedImageKey = "Server";
+                serverNode.ImageKey = serverNode.SelectedImageKey = IconHelper16.ServerKey;
                 serverNode.Tag      = connection;
                 serverNode.Text     = connection.ServerName;
                 serverNode.Expand();
@@ -221,7 +221,7 @@ namespace Mivolor.VMS.JalraVik
 		private void SetCameraIconAndColor(TreeNode node, IGroupedObject obj)
         {
             // The cast throws for anything but a Camera.
-            Camera camera = ((Camera)obj);
+            Camera camera = (Camera)obj;
 
             bool haveExcludedTracks = _grayCameraIds.Contains(camera.ID);
 
@@ -232,10 +232,10 @@ namespace Mivolor.VMS.JalraVik
                 node.Text += Properties.Resources._camera_disabled;
                 // Excluded tracks select the "Added" image variant for disabled and enabled
                 // cameras alike.
-                imageKey   = haveExcludedTracks ? "CameraDisabledAdded" : "CameraDisabled";
+                imageKey   = haveExcludedTracks ? IconHelper16.CameraDisabledAddedKey : IconHelper16.CameraDisabledKey;
             } //if
             else
-                imageKey = haveExcludedTracks ? "CameraAdded" : "Camera";
+                imageKey = haveExcludedTracks ? IconHelper16.CameraAddedKey : IconHelper16.CameraKey;
 
             node.ImageKey = node.SelectedImageKey = imageKey;
         }

@@ -172,9 +172,9 @@ namespace Mivolor.VMS.JalraVik
                 TreeNode serverNode = TreeOperations.BuildTree(connection.Configuration.CameraGroups.ToArray(), 
                                                                cameras.ToArray(),
                                                                SetCameraIconAndColor,
-                                                               (n, o) => n.ImageKey = "Folder");
+                                                               (n, o) => n.ImageKey = IconHelper16.FolderKey);
 
-                serverNode.ImageKey = serverNode.SelectedImageKey = "Server";
+                serverNode.ImageKey = serverNode.SelectedImageKey = IconHelper16.ServerKey;
                 serverNode.Tag      = connection;
                 serverNode.Text     = connection.ServerName;
                 serverNode.Expand();
@@ -225,10 +225,10 @@ namespace Mivolor.VMS.JalraVik
             if (camera.Disabled)
             {
                 node.Text += Properties.Resources._camera_disabled;
-                imageKey   = "CameraDisabled";
+                imageKey   = IconHelper16.CameraDisabledKey;
             } //if
             else
-                imageKey = "Camera";
+                imageKey = IconHelper16.CameraKey;
 
             node.ImageKey = node.SelectedImageKey = imageKey;
         }

@@ -123,10 +123,10 @@ namespace Mivolor.VMS.JalraVik
             {
                 foreach (var connection in ServerConnectionManager._connections)
                 {
-                    var rez = connection.Configuration.SearchByObjectId<T>(objectId);
-                    if (rez != null)
+                    var result = connection.Configuration.SearchByObjectId<T>(objectId);
+                    if (result != null)
                     {
-                        return rez;
+                        return result;
                     }
                 }
             }

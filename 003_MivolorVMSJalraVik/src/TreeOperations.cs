@@ -293,11 +293,11 @@ namespace Mivolor.VMS.JalraVik
                 // Named objects match by ID; anything else matches only by reference.
                 foreach (var exp in toExpand)
                 {
-                    var nodeIndObj = node.Tag as INamedObject;
-                    var expIndObj = exp as INamedObject;
-                    if (nodeIndObj != null && expIndObj != null)
+                    var nodeObject = node.Tag as INamedObject;
+                    var expandObject = exp as INamedObject;
+                    if (nodeObject != null && expandObject != null)
                     {
-                        if (nodeIndObj.ID == expIndObj.ID)
+                        if (nodeObject.ID == expandObject.ID)
                         {
                             node.Expand();
                             break;

@@ -17,7 +17,7 @@ namespace Mivolor.VMS.JalraVik.Archive
         /// Manhattan distance in pixels the mouse must travel before a drag starts, e.g. a move of
         /// 12 right and 9 down (21) starts one.
         /// </summary>
-        const int DRAGNDROP_START_DRIFFERENCE = 20;
+        const int DRAGNDROP_START_DIFFERENCE = 20;
 
         #endregion
 
@@ -37,20 +37,20 @@ namespace Mivolor.VMS.JalraVik.Archive
             set { _allowMoveCells = value; }
         }
 
-        DragAndDropEndHandler _dadEndHandler;
+        DragAndDropEndHandler _dragAndDropEndHandler;
 
         #endregion
 
         #region Constructor
 
-        public ArchiveDragAndDropHelper(DragAndDropEndHandler dadEndHandler)
+        public ArchiveDragAndDropHelper(DragAndDropEndHandler dragAndDropEndHandler)
         {
-            if (dadEndHandler == null)
+            if (dragAndDropEndHandler == null)
             {
                 throw new ArgumentNullException();
             }
             
-            _dadEndHandler = dadEndHandler;
+            _dragAndDropEndHandler = dragAndDropEndHandler;
         }
 
         #endregion
@@ -112,7 +112,7 @@ namespace Mivolor.VMS.JalraVik.Archive
                             Math.Abs(e.Location.Y - _dragStart.Y);
                         if ((e.Button == MouseButtons.Left) &&
                             (ccSender.CanBeDragged) &&
-                            (diff > DRAGNDROP_START_DRIFFERENCE))
+                            (diff > DRAGNDROP_START_DIFFERENCE))
                         {
                             // DoDragDrop blocks until the drop ends; clearing the start point
                             // afterwards stops a second drag from the same press.
@@ -161,13 +161,13 @@ namespace Mivolor.VMS.JalraVik.Archive
             {
                 ArchivePaintControl ccSender = (sender as ArchivePaintControl);
                 ArchivePaintControl ccDragged = (ArchivePaintControl)e.Data.GetData(typeof(ArchivePaintControl));
-                _dadEndHandler(ccDragged, ccSender);
+                _dragAndDropEndHandler(ccDragged, ccSender);
             }
             else if (e.Data.GetDataPresent(typeof(Camera)))
             {
                 ArchivePaintControl ccSender = (sender as ArchivePaintControl);
                 Camera cam = (Camera)e.Data.GetData(typeof(Camera));
-                _dadEndHandler(cam, ccSender);
+                _dragAndDropEndHandler(cam, ccSender);
             }
         }
         #endregion

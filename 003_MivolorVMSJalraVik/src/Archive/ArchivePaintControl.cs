@@ -336,10 +336,10 @@ namespace Mivolor.VMS.JalraVik.Archive
 		private void UpdateCanPlayAudio()
 		{
 			var camera = this._cameraId == Guid.Empty ? null : ServerConnectionManager.GetObject<Camera>(this._cameraId);
-			var sc = (camera == null) ? null : ServerConnectionManager.GetConnectionByCameraId(camera.ID);
+			var connection = (camera == null) ? null : ServerConnectionManager.GetConnectionByCameraId(camera.ID);
 			// All four conditions must hold; missing camera, missing connection, disabled audio
 			// receive or no CanViewAudio permission each turns audio off.
-			if ((camera != null) && (sc != null) && camera.ReceiveAudio && sc.CanAccessCamera(camera.ID, AccessPermissions.CanViewAudio))
+			if ((camera != null) && (connection != null) && camera.ReceiveAudio && connection.CanAccessCamera(camera.ID, AccessPermissions.CanViewAudio))
 			{
 				this._canPlayAudio = true;
 				return;

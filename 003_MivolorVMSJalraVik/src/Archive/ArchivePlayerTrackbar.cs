@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Drawing;
-using System.Threading;
 using System.Windows.Forms;
 using Mivolor.VMS.JalraVik.Properties;
 
@@ -26,8 +25,6 @@ namespace Mivolor.VMS.JalraVik.Archive
 
     /// <summary> Находится ли мышка на трекбаре прямо сейчас. </summary>
     private bool _isMouseOver;
-
-    private EventHandler _rewindSpeedChanged;
 
     #endregion
 
@@ -70,33 +67,7 @@ namespace Mivolor.VMS.JalraVik.Archive
     }
 
 		/// <summary> RewindSpeed изменилась. </summary>
-		public event EventHandler RewindSpeedChanged
-    {
-      add
-      {
-			  EventHandler handler = this._rewindSpeedChanged;
-        EventHandler assumedValue;
-        do
-        {
-          assumedValue = handler;
-          var value2 = (EventHandler)Delegate.Combine(assumedValue, value);
-          // This is a lock-free update. If another thread changed the field between the read and
-          // the exchange, the loop retries with the current delegate.
-          handler = Interlocked.CompareExchange(ref this._rewindSpeedChanged, value2, assumedValue);
-        } while ((handler != assumedValue));
-      }
-      remove
-      {
-			  EventHandler handler = this._rewindSpeedChanged;
-        EventHandler assumedValue;
-        do
-        {
-          assumedValue = handler;
-          var value2 = (EventHandler)Delegate.Remove(assumedValue, value);
-          handler = Interlocked.CompareExchange(ref this._rewindSpeedChanged, value2, assumedValue);
-        } while ((handler != assumedValue));
-      }
-    }
+		public event EventHandler RewindSpeedChanged;
 
     #endregion
 
@@ -354,11 +325,11 @@ namespace Mivolor.VMS.JalraVik.Archive
           this.trackbar.Value = -2;
         }
 
-        this._rewindSpeedChanged?.Invoke(this, EventArgs.Empty);
+        this.RewindSpeedChanged?.Invoke(this, EventArgs.Empty);
       }
       else
       {
-        this._rewindSpeedChanged?.Invoke(this, EventArgs.Empty);
+        this.RewindSpeedChanged?.Invoke(this, EventArgs.Empty);
       }
     }
 

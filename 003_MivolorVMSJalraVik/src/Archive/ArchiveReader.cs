@@ -24,7 +24,7 @@ namespace Mivolor.VMS.JalraVik.Archive
         private SequenceDirection? _directionAsync;
         private ArchiveStateChangeHandler _stateChangeHandler;
         private ArchiveReaderState _stateAsync;
-        private ArchiveSpeedHelper_v2b _speedHelper = new ArchiveSpeedHelper_v2b();
+        private ArchiveSpeedHelper _speedHelper = new ArchiveSpeedHelper();
         private ArchiveFrameCacher _cachedReader;
         private bool _isDisposed;
         private ArchiveRecompression _recompression;

@@ -5,8 +5,8 @@ using System.Windows.Forms;
 
 namespace Mivolor.VMS.JalraVik.Archive {
     public class ArchiveSpeedForm : Form {
-        private const int _indent=9;
-        private const int _step=8;
+        private const int INDENT=9;
+        private const int STEP=8;
         private double _speed;
 
         private IContainer components;
@@ -26,11 +26,11 @@ namespace Mivolor.VMS.JalraVik.Archive {
         public ArchiveSpeedForm(double speed) {
             // Clamp to 0.2x..64x so SpeedToBarValue stays within 0..56, because TrackBar.Value
             // throws outside Minimum..Maximum.
-            if (speed<0.2)
-                speed=0.2;
+            if (speed<ArchiveReaderConstants.MinSpeed)
+                speed=ArchiveReaderConstants.MinSpeed;
 
-            if (speed>64)
-                speed=64;
+            if (speed>ArchiveReaderConstants.MaxSpeed)
+                speed=ArchiveReaderConstants.MaxSpeed;
 
             InitializeComponent();
             TopMost=Program.MainForm.TopMost;
@@ -68,7 +68,7 @@ namespace Mivolor.VMS.JalraVik.Archive {
         private int BarYToValue(int y) {
             // Linear over the usable track, e.g. Height 130: y=9 gives 56, y=65 gives 28, y=121
             // gives 0; points outside are clamped.
-            double val=trackBar.Maximum-trackBar.Maximum*(y-_indent)/(trackBar.Height-2.0*_indent);
+            double val=trackBar.Maximum-trackBar.Maximum*(y-INDENT)/(trackBar.Height-2.0*INDENT);
 
             if (val<trackBar.Minimum)
                 val=trackBar.Minimum;
@@ -84,8 +84,8 @@ namespace Mivolor.VMS.JalraVik.Archive {
         private double BarValueToSpeed(double value) {
             // Bar value 8 is 1x, and every 8 steps above it doubles the speed (56 gives 64x).
             // Below 8 the scale is linear at 0.1x per step, so 0 gives 0.2x and 7 gives 0.9x.
-            return value>=_step
-                   ? Math.Pow(2, value/_step-1)
+            return value>=STEP
+                   ? Math.Pow(2, value/STEP-1)
                    : value/10+0.2;
         }
 
@@ -95,7 +95,7 @@ namespace Mivolor.VMS.JalraVik.Archive {
             // Truncates, so speeds between the doubling steps snap down, e.g. 3x gives 20, which
             // shows as 2.83x.
             return value>=1.0
-                ? (int)((Math.Log(value, 2)+1)*_step)
+                ? (int)((Math.Log(value, 2)+1)*STEP)
                    : (int)Math.Round((value-0.2)*10);
         }
 
@@ -106,7 +106,7 @@ namespace Mivolor.VMS.JalraVik.Archive {
         }
 
         private void ResetSpeed() {
-            trackBar.Value=_step;
+            trackBar.Value=STEP;
         }
 
         private void ArchiveSpeedForm_Shown(object sender, EventArgs e) {

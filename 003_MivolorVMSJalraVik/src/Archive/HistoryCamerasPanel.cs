@@ -109,8 +109,8 @@ namespace Mivolor.VMS.JalraVik.Archive
 
 				var serverNode = TreeOperations.BuildTree(connection.Configuration.CameraGroups.ToArray(),
 					cameras.ToArray(), SetCameraNodeParameters,
-						(n, o) => { n.ImageKey = "Folder"; });
-				serverNode.ImageKey = serverNode.SelectedImageKey = "Server";
+						(n, o) => { n.ImageKey = IconHelper16.FolderKey; });
+				serverNode.ImageKey = serverNode.SelectedImageKey = IconHelper16.ServerKey;
 				serverNode.Tag = connection;
 				serverNode.Text = connection.ServerName;
 
@@ -151,16 +151,16 @@ namespace Mivolor.VMS.JalraVik.Archive
 		{
 			Camera camera = (Camera)obj;
 			string text = camera.Name;
-			bool flag = _archiveControl.IsCameraAdded(camera.ID);
+			bool isAdded = _archiveControl.IsCameraAdded(camera.ID);
 			string imageKey;
 			if (camera.Disabled)
 			{
 				text += Resources._camera_disabled;
-				imageKey = flag ? "CameraDisabledAdded" : "CameraDisabled";
+				imageKey = isAdded ? IconHelper16.CameraDisabledAddedKey : IconHelper16.CameraDisabledKey;
 			}
 			else
 			{
-				imageKey = (flag ? "CameraAdded" : "Camera");
+				imageKey = isAdded ? IconHelper16.CameraAddedKey : IconHelper16.CameraKey;
 			}
 			// Text and image are assigned only when they differ, so a pass over all nodes changes
 			// only nodes whose state changed.
@@ -170,18 +170,18 @@ namespace Mivolor.VMS.JalraVik.Archive
 			}
 			if (node.ImageKey != imageKey)
 			{
-				node.ImageKey = (node.SelectedImageKey = imageKey);
+				node.ImageKey = node.SelectedImageKey = imageKey;
 			}
 		}
 
 		private void EnableButtons()
 		{
-			bool flag = _archiveControl != null;
-			bool flag2 = SelectedCamera != null;
+			bool hasArchiveControl = _archiveControl != null;
+			bool hasSelectedCamera = SelectedCamera != null;
 
 			// Select needs an attached archive control, a camera node and at least one empty view
 			// cell.
-			contextSelect.Enabled = flag && flag2  && _archiveControl.HasEmptyCells();
+			contextSelect.Enabled = hasArchiveControl && hasSelectedCamera && _archiveControl.HasEmptyCells();
 			contextExpand.Enabled = (tree.SelectedNode != null && tree.SelectedNode.Nodes.Count > 0);
 		}
 

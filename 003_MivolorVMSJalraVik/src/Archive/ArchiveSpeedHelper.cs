@@ -9,7 +9,7 @@ namespace Mivolor.VMS.JalraVik.Archive
     /// tells the readers how many frames to pass over; it grows while showing a frame takes longer
     /// than the wait it should follow, and falls back to the speed when there is time to spare.
     /// </summary>
-    internal class ArchiveSpeedHelper_v2b
+    internal class ArchiveSpeedHelper
     {
         private double _speed = 1;
         private double _adaptedSpeed = 1;
