@@ -72,11 +72,11 @@ namespace Mivolor.VMS
         }
 
         /// <summary>
-        /// Checks if the specified group identifier is in the object's indentifier list
+        /// Checks if the specified group identifier is in the object's identifier list
         /// </summary>
         /// <param name="groups">List of groups</param>
         /// <param name="elementGroupId">Group identifier to check</param>
-        /// <returns>True If the specified group identifier is in the object's indentifier list</returns>
+        /// <returns>True If the specified group identifier is in the object's identifier list</returns>
         public bool InSubGroup(GroupedObject[] groups, Guid elementGroupId)
         {
             if (groups == null)

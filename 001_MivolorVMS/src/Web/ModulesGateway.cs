@@ -10,7 +10,7 @@ namespace Mivolor.VMS.Web
         private static readonly Guid LPRModuleID = new Guid("{12F7CDA9-EC68-4FA0-A14F-F1C86E22088C}");
 
         /// <summary>
-        /// Determines wheather it is possible to access LPR module.
+        /// Determines whether it is possible to access LPR module.
         /// </summary>
         /// <param name="token">Contains authentication data.</param>
         /// <returns>True if it is possible to access LPR module, otherwise false.</returns>
