@@ -67,14 +67,14 @@ namespace Mivolor.VMS.JalraVik
         /// Null is rejected, so once a control is attached the reference is never cleared. Each
         /// call adds a StateChanged handler and then refreshes the items at once.
         /// </summary>
-        public void SetHistoryControl(HistoryControl histroryControl)
+        public void SetHistoryControl(HistoryControl historyControl)
         {
-            if (histroryControl == null)
+            if (historyControl == null)
             {
                 throw new ArgumentNullException();
             }
 
-            _historyControl = histroryControl;
+            _historyControl = historyControl;
             _historyControl.StateChanged += new EventHandler(historyControl_StateChanged);
 
             ShowButtons();
@@ -102,9 +102,9 @@ namespace Mivolor.VMS.JalraVik
             buttonMaximize.Enabled = canMaximize;
             buttonMaximize.Checked = isMaximized;
 
-            buttonPlayForward.Enabled = hasHistoryView ? canPlayForward : false;
-            buttonPlayBack.Enabled = hasHistoryView ? canPlayBackward : false;
-            buttonPause.Enabled = hasHistoryView ? canPause : false;
+            buttonPlayForward.Enabled = canPlayForward;
+            buttonPlayBack.Enabled = canPlayBackward;
+            buttonPause.Enabled = canPause;
 
             buttonToggleForward.Enabled = hasHistoryView;
 

@@ -36,14 +36,14 @@ namespace Mivolor.VMS.JalraVik
         /// replaced control stops refreshing this menu. A new delegate for the same method on this
         /// instance matches and removes the earlier one.
         /// </summary>
-        public void SetHistoryControl(HistoryControl histroryControl)
+        public void SetHistoryControl(HistoryControl historyControl)
         {
             if (_historyControl != null)
             {
                 _historyControl.StateChanged -= new EventHandler(historyControl_StateChanged);
             }
 
-            _historyControl = histroryControl;
+            _historyControl = historyControl;
 
             if (_historyControl != null)
             {

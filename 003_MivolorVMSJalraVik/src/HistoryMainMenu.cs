@@ -26,7 +26,7 @@ namespace Mivolor.VMS.JalraVik
 			ShowButtons();
 		}
 
-		public void SetHistoryControl(HistoryControl histroryControl)
+		public void SetHistoryControl(HistoryControl historyControl)
 		{
 			// Detach from the previous control first, so a replaced control no longer refreshes
 			// this menu or keeps it alive through its event.
@@ -35,7 +35,7 @@ namespace Mivolor.VMS.JalraVik
 				_historyControl.StateChanged -= historyControl_StateChanged;
 			}
 			//
-			this._historyControl = histroryControl;
+			this._historyControl = historyControl;
 			if (_historyControl != null)
 			{
 				_historyControl.StateChanged += historyControl_StateChanged;
@@ -52,8 +52,6 @@ namespace Mivolor.VMS.JalraVik
 		private void ShowButtons()
 		{
 			var enabled = _historyControl != null;
-			// Computed but not read below; zoom here follows only whether a control is attached.
-			var selected = enabled && _historyControl.SelectedCameraID != Guid.Empty;
 			var canSelectCamera = enabled && _historyControl.CanSelectCamera;
 			var canPlayForward = enabled && _historyControl.CanPlayForward;
 			var canPlayBackward = enabled && _historyControl.CanPlayBackward;
@@ -65,11 +63,9 @@ namespace Mivolor.VMS.JalraVik
 			buttonClearCamera.Enabled = canSelectCamera;
 			buttonSelectProfile.Enabled = enabled;
 			buttonReinit.Enabled = enabled;
-			// The enabled check is redundant with canPlayForward, since that is already false when
-			// no control is attached.
-			buttonPlayForward.Enabled = enabled ? canPlayForward : false;
-			buttonPlayBack.Enabled = enabled ? canPlayBackward : false;
-			buttonPause.Enabled = enabled ? canPause : false;
+			buttonPlayForward.Enabled = canPlayForward;
+			buttonPlayBack.Enabled = canPlayBackward;
+			buttonPause.Enabled = canPause;
 			buttonToggleForward.Enabled = enabled;
 			buttonToggleBackward.Enabled = enabled;
 			buttonIncSpeed.Enabled = enabled;

@@ -38,13 +38,13 @@ namespace Mivolor.VMS.JalraVik
 		/// Accepts null to detach. The handler is taken off the previous control before the new one
 		/// is stored, so only one control ever notifies this menu.
 		/// </summary>
-		public void SetHistoryControl( HistoryControl histroryControl )
+		public void SetHistoryControl( HistoryControl historyControl )
 		{
 			if ( _historyControl != null )
 			{
 				_historyControl.StateChanged -= new EventHandler( historyControl_StateChanged );
 			}
-			_historyControl = histroryControl;
+			_historyControl = historyControl;
 			if ( _historyControl != null )
 			{
 				_historyControl.StateChanged += new EventHandler( historyControl_StateChanged );
