@@ -27,7 +27,7 @@ namespace Mivolor.VMS.Tests
         public WebServerFixture()
         {
             string root = AppDomain.CurrentDomain.BaseDirectory;
-            while (!Directory.Exists(Path.Combine(root, "001_MivolorVMS")))
+            while (!Directory.Exists(Path.Combine(root, "MivolorVMS")))
             {
                 root = Path.GetDirectoryName(root.TrimEnd('/'));
             }
@@ -38,7 +38,7 @@ namespace Mivolor.VMS.Tests
             socket.Stop();
 
             Data = XElement.Load(Path.Combine(root, "stubs", "VmsServer", "data.xml"));
-            var server = new VmsServer(Data, Path.Combine(root, "001_MivolorVMS", "src", "Web"));
+            var server = new VmsServer(Data, Path.Combine(root, "MivolorVMS", "src", "Web"));
             new Thread(() => server.Run(Address + "/")) { IsBackground = true }.Start();
             for (int attempt = 0; ; attempt++)
             {
