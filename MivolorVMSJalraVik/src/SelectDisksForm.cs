@@ -32,7 +32,7 @@ namespace Mivolor.VMS.JalraVik
             foreach (DriveInfo drive in drives)
                 if (drive.DriveType.In(DriveType.Fixed, DriveType.Network))
                 {
-                    bool folderExists = Directory.Exists(Path.Combine(drive.Name, "QUASANIAArchive"));
+                    bool folderExists = Directory.Exists(Path.Combine(drive.Name, Mivolor.VMS.Archive.Disk.DefaultPath));
                     listBox.Items.Add(drive.Name, folderExists);
                 }
         }

@@ -153,7 +153,7 @@ namespace Mivolor.VMS.JalraVik
 
             foreach (var disk in this._disks)
             {
-                var sdfPath = Path.Combine(disk.Name, disk.Path, "settings.sdf");
+                var sdfPath = Path.Combine(disk.Name, disk.Path, DiskPathHelper.SettingsFileName);
                 if (File.Exists(sdfPath))
                 {
                     configPath = sdfPath;
@@ -164,14 +164,14 @@ namespace Mivolor.VMS.JalraVik
             if (string.IsNullOrEmpty(configPath))
             {
                 //Либо RSVision, либо внутренняя структура. Программе Player обе подходят
-                var path64 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Brand.ProductShortName, "config", "settings.sdf");
+                var path64 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), Brand.ProductShortName, "config", DiskPathHelper.SettingsFileName);
                 if (File.Exists(path64))
                 {
                     configPath = path64;
                 }
                 else
                 {
-                    var path86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Brand.ProductShortName, "settings.sdf");
+                    var path86 = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFilesX86), Brand.ProductShortName, DiskPathHelper.SettingsFileName);
                     if (File.Exists(path86))
                     {
                         configPath = path86;
@@ -230,7 +230,7 @@ namespace Mivolor.VMS.JalraVik
                     }
                 }
 
-                var hivePath = Path.Combine(disk.Name, disk.Path, "diskhive.irsh");
+                var hivePath = Path.Combine(disk.Name, disk.Path, DiskPathHelper.HiveFileName);
                 if (File.Exists(hivePath))
                 {
                     using (var dhp = new DiskHiveProvider(Guid.Empty, hivePath))
@@ -285,10 +285,10 @@ namespace Mivolor.VMS.JalraVik
         private static void CheckConfigurationVersion(SettingsProvider provider)
         {
             var props = provider.SelectServerProperties();
-            var verStr = ServerProperty.Search(props, ServerProperty.DBVersionKey);
+            var versionProperty = ServerProperty.Search(props, ServerProperty.DBVersionKey);
             // A missing version key counts as below the minimum; a value that is not a valid
             // version string throws from the Version constructor.
-            Version verValue = verStr == null ? null : new Version(verStr.Value);
+            Version verValue = versionProperty == null ? null : new Version(versionProperty.Value);
             var verMin = new Version("1.9.10.782");
 
             if (verValue == null || verValue < verMin)
@@ -325,7 +325,7 @@ namespace Mivolor.VMS.JalraVik
                     hasStreams = Directory.Exists(streamsPath);
                 }
 
-                var dbPath = Path.Combine(disk.Name, disk.Path, "diskhive.irsh");
+                var dbPath = Path.Combine(disk.Name, disk.Path, DiskPathHelper.HiveFileName);
                 if (File.Exists(dbPath))
                 {
                     using (var ddp = new DiskHiveProvider(Guid.Empty, dbPath))

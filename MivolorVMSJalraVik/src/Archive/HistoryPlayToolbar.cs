@@ -67,7 +67,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 			}
 
 			_historyControl = historyControl;
-			_historyControl.StateChanged += new EventHandler( historyControl_StateChaged );
+			_historyControl.StateChanged += new EventHandler( historyControl_StateChanged );
 			_archiveReader = archiveReader;
 			_archiveReader.SpeedChanged += new EventHandler( ArchiveReader_SpeedChanged );
 			// The reader must be set before ShowSpeed, which reads its speed. The constructor
@@ -95,9 +95,9 @@ namespace Mivolor.VMS.JalraVik.Archive
 			buttonReinit.Enabled = enabled;
 
 			buttonPrevSequence.Enabled = enabled;
-			buttonPlayBack.Enabled = ( enabled && playBackwardEnabled );
-			buttonPause.Enabled = ( enabled && pauseEnabled );
-			buttonPlayForward.Enabled = ( enabled && playForwardEnabled );
+			buttonPlayBack.Enabled = playBackwardEnabled;
+			buttonPause.Enabled = pauseEnabled;
+			buttonPlayForward.Enabled = playForwardEnabled;
 			buttonNextSequence.Enabled = enabled;
 			buttonPrevFrame.Enabled = enabled;
 			buttonNextFrame.Enabled = enabled;
@@ -200,7 +200,7 @@ namespace Mivolor.VMS.JalraVik.Archive
 				labelRewind.Visible = !isShort;
 			}
 		}
-		private void historyControl_StateChaged( object sender, EventArgs e )
+		private void historyControl_StateChanged( object sender, EventArgs e )
 		{
 			ShowButtons();
 		}
