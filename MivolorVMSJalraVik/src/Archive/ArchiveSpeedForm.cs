@@ -26,11 +26,7 @@ namespace Mivolor.VMS.JalraVik.Archive {
         public ArchiveSpeedForm(double speed) {
             // Clamp to 0.2x..64x so SpeedToBarValue stays within 0..56, because TrackBar.Value
             // throws outside Minimum..Maximum.
-            if (speed<ArchiveReaderConstants.MinSpeed)
-                speed=ArchiveReaderConstants.MinSpeed;
-
-            if (speed>ArchiveReaderConstants.MaxSpeed)
-                speed=ArchiveReaderConstants.MaxSpeed;
+            speed=speed.LimitToRange(ArchiveReaderConstants.MinSpeed, ArchiveReaderConstants.MaxSpeed);
 
             InitializeComponent();
             TopMost=Program.MainForm.TopMost;
